@@ -1,0 +1,8 @@
+namespace MineTra.Services
+{
+    public interface IConnectionServiceProvider
+    {
+        IBluetoothConnectionService BluetoothConnectionService { get; }
+        INfcConnectionService NfcConnectionService { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace MineTra.ViewModels
+{
+    /// <summary>
+    /// ConnectionLost is reported apart from a plain Failure.
+    /// </summary>
+    public enum BluetoothConnectViewModelResult
+    {
+        Success,
+        Failure,
+        ConnectionLost
+    }
+}
