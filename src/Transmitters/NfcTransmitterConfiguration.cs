@@ -463,13 +463,13 @@ namespace MineTra.Transmitters
                 OutputInverted = reader.ReadByte();
 
                 var sensorShortCircuitType = reader.ReadByte();
-                // Only 0x01 maps to Max22; every other byte maps to Min375. Write stores Min375 as
+                // Only 0x01 maps to UpScale; every other byte maps to DownScale. Write stores DownScale as
                 // 0x02, so an unknown stored byte comes back as 0x02 after a round trip.
-                SensorShortCircuit = sensorShortCircuitType == 0x01 ? ErrorIndication.Max22 : ErrorIndication.Min375;
+                SensorShortCircuit = sensorShortCircuitType == 0x01 ? ErrorIndication.UpScale : ErrorIndication.DownScale;
                 m_SensorScValue = reader.ReadUint16();
 
                 var sensorBreakType = reader.ReadByte();
-                SensorBreak = sensorBreakType == 0x01 ? ErrorIndication.Max22 : ErrorIndication.Min375;
+                SensorBreak = sensorBreakType == 0x01 ? ErrorIndication.UpScale : ErrorIndication.DownScale;
                 m_SensorBreakValue = reader.ReadUint16();
 
                 IsTransmitterErrorEnabled = reader.ReadByte() == 0x01;
@@ -686,12 +686,12 @@ namespace MineTra.Transmitters
                 writer.WriteUint16(SpanLowCurrentLoopValue);
                 writer.WriteByte(OutputInverted);
 
-                // Anything that is not Max22 is written as 0x02.
-                var SensorShortCircuitType = SensorShortCircuit == ErrorIndication.Max22 ? (byte)0x01 : (byte)0x02;
+                // Anything that is not UpScale is written as 0x02.
+                var SensorShortCircuitType = SensorShortCircuit == ErrorIndication.UpScale ? (byte)0x01 : (byte)0x02;
                 writer.WriteByte(SensorShortCircuitType);
                 writer.WriteUint16(m_SensorScValue);
 
-                var SensorBreakType = SensorBreak == ErrorIndication.Max22 ? (byte)0x01 : (byte)0x02;
+                var SensorBreakType = SensorBreak == ErrorIndication.UpScale ? (byte)0x01 : (byte)0x02;
                 writer.WriteByte(SensorBreakType);
                 writer.WriteUint16(m_SensorBreakValue);
 

@@ -81,6 +81,11 @@ namespace MineTra.Transmitters
 
         public abstract ConfigurationProtocol ConfigurationProtocol();
 
+        public abstract INfcTransmitterConfiguration GetNfcConfigurationForWrite();
+
+        // Separates the fields of the Bluetooth configuration and device info strings (RS, 0x1E).
+        public const char ConfigurationStringComponentSeparator = (char)0x1E;
+
         //------------------------------------------------------------
         // constructor
         //------------------------------------------------------------

@@ -143,12 +143,12 @@ namespace MineTra.Transmitters
 			var errorCorrectionReferenceLower = HexConverter.ConvertSingle((float)(ErrorCorrectionMeasuredLower + ErrorCorrectionLower));
 			var errorCorrectionMeasuredUpper = HexConverter.ConvertSingle((float)ErrorCorrectionMeasuredUpper);
 			var errorCorrectionMeasuredLower = HexConverter.ConvertSingle((float)ErrorCorrectionMeasuredLower);
-			// Setting 0 is sent as code 1, any other setting as code 2. On read, code 1 becomes
+			// UpScale is sent as code 1, any other setting as code 2. On read, code 1 becomes
 			// UpScale, so the two directions must stay matched.
-			var sensorShortCircuit = HexConverter.Convert((int)SensorShortCircuit == 0 ? 1 : 2, "X2");
+			var sensorShortCircuit = HexConverter.Convert(SensorShortCircuit == ErrorIndication.UpScale ? 1 : 2, "X2");
 			var sensorShortCircuitValue = HexConverter.Convert(0, "X4");
 			// Uses the same 1/2 coding as the short-circuit field above.
-			var sensorBreak = HexConverter.Convert((int)SensorBreak == 0 ? 1 : 2, "X2");
+			var sensorBreak = HexConverter.Convert(SensorBreak == ErrorIndication.UpScale ? 1 : 2, "X2");
 			var sensorBreakValue = HexConverter.Convert(0, "X4");
 			var isTransmitterErrorEnabled = HexConverter.Convert(IsTransmitterErrorEnabled ? 1 : 0, "X2");
 			var transmitterError = HexConverter.Convert(TransmitterError, "X4", 1000);

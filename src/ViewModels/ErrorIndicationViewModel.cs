@@ -19,7 +19,7 @@ namespace MineTra.ViewModels
         {
             get
             {
-                if (ErrorIndication == ErrorIndication.Downscale)
+                if (ErrorIndication == ErrorIndication.DownScale)
                 {
                     // The decimal comma is part of the fixed text and does not follow the culture.
                     return $"{DisplayNameShort} (<= 3,6 mA)";
@@ -38,7 +38,7 @@ namespace MineTra.ViewModels
         {
             get
             {
-                if (ErrorIndication == ErrorIndication.Downscale)
+                if (ErrorIndication == ErrorIndication.DownScale)
                 {
                     return "Downscale";
                 }

@@ -1,0 +1,15 @@
+// Stand-in for Mono.Android's Java.IO.IOException (Android platform).
+namespace Java.IO
+{
+    public class IOException : System.Exception
+    {
+        public IOException()
+        {
+        }
+
+        public IOException(string message)
+            : base(message)
+        {
+        }
+    }
+}
