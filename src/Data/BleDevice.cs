@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using MineTra.Extensions;
 using MineTra.Services;
+using MineTra.Transmitters;
 using MineTra.Utilities;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions;

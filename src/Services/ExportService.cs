@@ -8,8 +8,8 @@ using MineTra.Transmitters;
 using MineTra.ViewModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
 using Plugin.Messaging;
 
 namespace MineTra.Services

@@ -7,6 +7,7 @@ namespace MineTra.ViewModels
     {
         Success,
         Failure,
-        ConnectionLost
+        ConnectionLost,
+        SimulationFailed = Failure
     }
 }

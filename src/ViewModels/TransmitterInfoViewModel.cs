@@ -55,6 +55,7 @@ namespace MineTra.ViewModels {
 
         private IDialogService DialogService { get; set; }
         private IBrowserService BrowserService { get; set; }
+        private IExportService ExportService { get; set; }
 
         private void ResetToDefault() {
             // Resetting completes navigation, while changing the password does not

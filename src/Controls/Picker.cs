@@ -1,0 +1,110 @@
+// A picker row (missing from the first commit), laid out like ToggleSwitch: icon, header, a BindablePicker (style
+// BindablePickerStyle) showing the items by ToString(), and a separator line.
+using System.Collections;
+using System.ComponentModel;
+using Xamarin.Forms;
+
+namespace MineTra.Controls
+{
+    public class Picker : ContentViewControl
+    {
+        public static readonly BindableProperty ItemsSourceProperty =
+            BindableProperty.Create(nameof(ItemsSource), typeof(IList), typeof(Picker), null,
+                propertyChanged: (bindable, oldValue, newValue) => ((Picker)bindable).ShowItems());
+
+        public static readonly BindableProperty SelectedItemProperty =
+            BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(Picker), null, BindingMode.TwoWay,
+                propertyChanged: (bindable, oldValue, newValue) => ((Picker)bindable).ShowSelectedItem());
+
+        private readonly BindablePicker m_Picker;
+        private bool m_IsShowing;
+
+        public Picker()
+        {
+            var grid = new Grid { Padding = new Thickness(4, 0, 4, 0), RowSpacing = 0 };
+            grid.RowDefinitions.Add(new RowDefinition { Height = 49 });
+            grid.RowDefinitions.Add(new RowDefinition { Height = 1 });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 45 });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 25 });
+
+            var icon = new IconLabel
+            {
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Center,
+                Orientation = Enums.ImageOrientation.ImageCentered
+            };
+            icon.SetBinding(Label.TextProperty, new Binding(nameof(Icon), source: this));
+            icon.SetBinding(Label.FontSizeProperty, new Binding(nameof(IconSize), source: this));
+            icon.SetBinding(Label.TextColorProperty, new Binding(nameof(IconColor), source: this));
+            grid.Children.Add(icon, 0, 0);
+            Grid.SetRowSpan(icon, 2);
+
+            var header = new Label
+            {
+                VerticalOptions = LayoutOptions.Start,
+                HorizontalOptions = LayoutOptions.StartAndExpand,
+                Margin = new Thickness(0, 4, 0, 0)
+            };
+            header.SetBinding(Label.TextProperty, new Binding(nameof(Header), source: this));
+            header.SetBinding(Label.FontSizeProperty, new Binding(nameof(HeaderTextSize), source: this));
+            header.SetBinding(Label.TextColorProperty, new Binding(nameof(HeaderColor), source: this));
+            grid.Children.Add(header, 1, 0);
+
+            m_Picker = new BindablePicker { VerticalOptions = LayoutOptions.End, HorizontalOptions = LayoutOptions.FillAndExpand };
+            m_Picker.SetDynamicResource(StyleProperty, "BindablePickerStyle");
+            m_Picker.SetBinding(Xamarin.Forms.Picker.TitleProperty, new Binding(nameof(Header), source: this));
+            m_Picker.SetBinding(IsEnabledProperty, new Binding(nameof(IsEnabled), source: this));
+            m_Picker.PropertyChanged += OnPickerPropertyChanged;
+            grid.Children.Add(m_Picker, 1, 0);
+
+            var separator = new BoxView { VerticalOptions = LayoutOptions.End, HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 0.5 };
+            separator.SetDynamicResource(BoxView.ColorProperty, "ControlSeparatorLineColor");
+            grid.Children.Add(separator, 1, 1);
+
+            Content = grid;
+        }
+
+        public IList ItemsSource
+        {
+            get { return (IList)GetValue(ItemsSourceProperty); }
+            set { SetValue(ItemsSourceProperty, value); }
+        }
+
+        public object SelectedItem
+        {
+            get { return GetValue(SelectedItemProperty); }
+            set { SetValue(SelectedItemProperty, value); }
+        }
+
+        /// <summary>
+        /// A new list makes the inner picker drop its selection; SelectedItem is then shown again instead of being
+        /// cleared.
+        /// </summary>
+        private void ShowItems()
+        {
+            m_IsShowing = true;
+            m_Picker.ItemsSource = ItemsSource;
+            m_Picker.SelectedItem = SelectedItem;
+            m_IsShowing = false;
+        }
+
+        private void ShowSelectedItem()
+        {
+            m_IsShowing = true;
+            m_Picker.SelectedItem = SelectedItem;
+            m_IsShowing = false;
+        }
+
+        /// <summary>
+        /// An item the user picked becomes SelectedItem.
+        /// </summary>
+        private void OnPickerPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (!m_IsShowing && e.PropertyName == Xamarin.Forms.Picker.SelectedItemProperty.PropertyName)
+            {
+                SelectedItem = m_Picker.SelectedItem;
+            }
+        }
+    }
+}

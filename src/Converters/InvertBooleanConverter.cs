@@ -1,0 +1,21 @@
+// The value converter that App.xaml declares as InvertBooleanConverter (missing from the first commit): true when the
+// value is not true.
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace MineTra.Converters
+{
+    public class InvertBooleanConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(value is bool flag && flag);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(value is bool flag && flag);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// The value converter that App.xaml declares as StringNullOrEmptyBoolConverter (missing from the first commit): true
+// when the text is not empty, so a row with no text is hidden.
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace MineTra.Converters
+{
+    public class StringNullOrEmptyBoolConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !string.IsNullOrEmpty(value?.ToString());
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for Mono.Android's Android.App.PendingIntent (Android platform): an intent kept for later delivery.
+using Android.Content;
+
+namespace Android.App
+{
+    public enum PendingIntentFlags
+    {
+        UpdateCurrent = 0x08000000
+    }
+
+    public sealed class PendingIntent : Java.Lang.Object
+    {
+        private PendingIntent(Intent intent)
+        {
+            Intent = intent;
+        }
+
+        internal Intent Intent { get; }
+
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            return new PendingIntent(intent);
+        }
+    }
+}

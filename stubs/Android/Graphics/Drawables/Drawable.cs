@@ -1,0 +1,86 @@
+// Stand-in for Mono.Android's Android.Graphics.Drawables and .Shapes (Android platform): drawables as plain objects that
+// keep their bounds, colour filter, padding and shader factory; nothing is drawn.
+using Android.Graphics.Drawables.Shapes;
+
+namespace Android.Graphics.Drawables
+{
+    public class Drawable : Java.Lang.Object
+    {
+        public Rect Bounds { get; } = new Rect();
+
+        public Color? ColorFilter { get; private set; }
+
+        public PorterDuff.Mode ColorFilterMode { get; private set; }
+
+        public void SetBounds(int left, int top, int right, int bottom)
+        {
+            Bounds.Left = left;
+            Bounds.Top = top;
+            Bounds.Right = right;
+            Bounds.Bottom = bottom;
+        }
+
+        public void SetColorFilter(Color color, PorterDuff.Mode mode)
+        {
+            ColorFilter = color;
+            ColorFilterMode = mode;
+        }
+
+        public virtual void Draw(Canvas canvas)
+        {
+        }
+    }
+
+    public class ColorDrawable : Drawable
+    {
+        public ColorDrawable(Color color)
+        {
+            Color = color;
+        }
+
+        public Color Color { get; set; }
+    }
+
+    public class ShapeDrawable : Drawable
+    {
+        public ShapeDrawable(Shape shape)
+        {
+            Shape = shape;
+        }
+
+        public Shape Shape { get; }
+
+        public ShaderFactory Factory { get; private set; }
+
+        public Rect Padding { get; } = new Rect();
+
+        public void SetShaderFactory(ShaderFactory factory)
+        {
+            Factory = factory;
+        }
+
+        public void SetPadding(int left, int top, int right, int bottom)
+        {
+            Padding.Left = left;
+            Padding.Top = top;
+            Padding.Right = right;
+            Padding.Bottom = bottom;
+        }
+
+        public abstract class ShaderFactory : Java.Lang.Object
+        {
+            public abstract Shader Resize(int width, int height);
+        }
+    }
+}
+
+namespace Android.Graphics.Drawables.Shapes
+{
+    public abstract class Shape : Java.Lang.Object
+    {
+    }
+
+    public class RectShape : Shape
+    {
+    }
+}
