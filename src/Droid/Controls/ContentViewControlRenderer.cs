@@ -4,6 +4,7 @@ using MineTra.Controls;
 using System;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(MineTra.Controls.ContentViewControl), typeof(MineTra.Droid.Controls.ContentViewControlRenderer))]
 namespace MineTra.Droid.Controls
 {
   public class ContentViewControlRenderer : ViewRenderer

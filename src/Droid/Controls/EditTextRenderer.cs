@@ -7,6 +7,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Entry), typeof(MineTra.Droid.Controls.EditTextRenderer))]
 namespace MineTra.Droid.Controls
 {
   public class EditTextRenderer : EntryRenderer

@@ -8,6 +8,7 @@ using MineTra.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(MineTra.Controls.FrameEx), typeof(MineTra.Droid.Controls.FrameRendererEx))]
 namespace MineTra.Droid.Controls
 {
 
