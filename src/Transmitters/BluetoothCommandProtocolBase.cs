@@ -23,7 +23,6 @@ namespace MineTra.Transmitters
         private readonly List<byte> m_Buffer = new List<byte>();
         private readonly List<string> m_Frames = new List<string>();
         private readonly SemaphoreSlim m_FrameArrived = new SemaphoreSlim(0);
-        private readonly SemaphoreSlim m_CommandLock = new SemaphoreSlim(1, 1);
 
         public BluetoothCommandInterface CommandInterface { get; protected set; }
 
@@ -45,34 +44,25 @@ namespace MineTra.Transmitters
         protected abstract Task<BluetoothResponse> SendCommandOverrideAsync(string command, string data = null);
 
         /// <summary>
-        /// Commands go one at a time; each try starts with an empty buffer, and a null reply is tried again after a
-        /// short pause, 1 + retries times in all. Null when no try got a reply.
+        /// Tries 1 + retries times, with a short pause before each retry, as the derived class answers null at once
+        /// while another command is in flight. Null when no try got a reply.
         /// </summary>
         public async Task<BluetoothResponse> SendCommandAsync(string command, string data = null, int retries = 0)
         {
-            await m_CommandLock.WaitAsync().ConfigureAwait(false);
-            try
+            for (int attempt = 0; attempt <= retries; attempt++)
             {
-                for (int attempt = 0; attempt <= retries; attempt++)
+                if (attempt > 0)
                 {
-                    if (attempt > 0)
-                    {
-                        await Task.Delay(RetryDelay).ConfigureAwait(false);
-                    }
-
-                    ClearBuffer();
-                    var response = await SendCommandOverrideAsync(command, data).ConfigureAwait(false);
-                    if (response != null)
-                    {
-                        return response;
-                    }
+                    await Task.Delay(RetryDelay).ConfigureAwait(false);
                 }
-                return null;
+
+                var response = await SendCommandOverrideAsync(command, data).ConfigureAwait(false);
+                if (response != null)
+                {
+                    return response;
+                }
             }
-            finally
-            {
-                m_CommandLock.Release();
-            }
+            return null;
         }
 
         protected string CreateCommand(string command, string data)
@@ -124,15 +114,6 @@ namespace MineTra.Transmitters
                         m_FrameArrived.Release();
                     }
                 }
-            }
-        }
-
-        private void ClearBuffer()
-        {
-            lock (m_BufferLock)
-            {
-                m_Buffer.Clear();
-                m_Frames.Clear();
             }
         }
 
