@@ -196,13 +196,15 @@ namespace MineTra.ViewModels
         #region event handlers
 
         /// <summary>
-        /// The first read is awaited before the timer exists, and the timer is one-shot (period
-        /// Infinite). Each tick re-arms it only after its read finishes, so reads never overlap.
+        /// The timer is one-shot (period Infinite) and is armed only after the first read. Each tick
+        /// re-arms it only after its read finishes, so reads never overlap. It exists before the
+        /// first read, so a StopMonitoring during that read leaves nothing to arm.
         /// </summary>
         private async void StartMonitoring()
         {
+            m_MonitoringTimer = new Timer(OnMonitoringTimerTick, null, Timeout.Infinite, Timeout.Infinite);
             await ReadValuesAsync();
-            m_MonitoringTimer = new Timer(OnMonitoringTimerTick, null, MonitoringInterval, Timeout.Infinite);
+            m_MonitoringTimer?.Change(MonitoringInterval, Timeout.Infinite);
         }
 
         private async void OnMonitoringTimerTick(object state)
@@ -647,13 +649,14 @@ namespace MineTra.ViewModels
                 m_ConnectionService.ConnectionChanged += OnConnectionChanged;
             }
 
-            // After returning from settings or simulation, the series, log and X counter restart
-            // from zero, and the axis title picks up a possibly changed sampling interval.
+            // After returning from settings or simulation, the series, log, statistics and X counter
+            // restart from zero, and the axis title picks up a possibly changed sampling interval.
             if (navigationMode == PageNavigationMode.Back)
             {
                 /* On returning to the page, we make sure to reset old data */
                 m_PlotSeries.Points.Clear();
                 m_LogData.Clear();
+                m_StatsCollector = new StatsCollector();
                 m_XVal = 0;
                 m_XAxis.Title = $"Samples ({MonitoringIntervalTitle})";
             }

@@ -168,6 +168,9 @@ namespace MineTra.Host
                     case "sensor":
                         Sensor(rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
                         break;
+                    case "zoom":
+                        m_Loop.Invoke(() => Zoom(Element(words[1])));
+                        break;
                     default:
                         Print("? unknown command: " + command);
                         break;
@@ -304,6 +307,18 @@ namespace MineTra.Host
                 m_Loop.Invoke(() => Phone.Peripherals.Add(peripheral));
             }
             peripheral.Near();
+        }
+
+        // zoom N: two fingers spread on chart N; each axis shows the middle half of what it showed.
+        private static void Zoom(ScreenItem item)
+        {
+            var plot = item.Element as OxyPlot.Xamarin.Forms.PlotView ?? throw new InvalidOperationException("not a chart");
+            foreach (var axis in plot.Model.Axes)
+            {
+                var (low, high) = MineTra.Host.Screen.Shown(axis);
+                if (!double.IsInfinity(high - low))
+                    axis.Zoom(low + (high - low) / 4, high - (high - low) / 4);
+            }
         }
 
         // sensor SERIAL ok|open|short|VALUE: the sensor of that transmitter; a value is in the sensor's base unit (K).

@@ -99,7 +99,8 @@ namespace MineTra.Host
                     return;
                 case OxyPlot.Xamarin.Forms.PlotView plot:
                     var points = plot.Model?.Series.OfType<OxyPlot.Series.DataPointSeries>().Sum(series => series.Points.Count) ?? 0;
-                    Add(plot, "chart: " + points + " points", null);
+                    var zoomed = plot.Model?.Axes.Any(axis => !double.IsNaN(View(axis, "ViewMinimum")) || !double.IsNaN(View(axis, "ViewMaximum"))) ?? false;
+                    Add(plot, "chart: " + points + " points" + (zoomed ? ", zoomed" : ""), null);
                     return;
             }
             var tap = TapOf(element);
@@ -221,6 +222,18 @@ namespace MineTra.Host
             m_Items.Add(item);
             m_Text.AppendLine("[" + item.Number + "] " + text);
             return item;
+        }
+
+        // The range an axis shows: its zoom (the axis keeps it to itself), else its set range, else its absolute one.
+        public static (double, double) Shown(OxyPlot.Axes.Axis axis)
+        {
+            double Pick(params double[] values) => values.First(value => !double.IsNaN(value));
+            return (Pick(View(axis, "ViewMinimum"), axis.Minimum, axis.AbsoluteMinimum), Pick(View(axis, "ViewMaximum"), axis.Maximum, axis.AbsoluteMaximum));
+        }
+
+        private static double View(OxyPlot.Axes.Axis axis, string name)
+        {
+            return (double)typeof(OxyPlot.Axes.Axis).GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(axis);
         }
 
         // Text without the glyphs of the icon font (the private use area) and without line breaks.
