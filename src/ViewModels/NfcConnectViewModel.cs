@@ -574,6 +574,8 @@ namespace MineTra.ViewModels
             }
             else if (ConnectDeviceAction == ConnectDeviceAction.Monitoring)
             {
+                // Monitoring values are shown in the unit the user picked in settings.
+                transmitterViewModel.Transmitter.Unit = SettingsService.CurrentTemperatureUnit.Unit;
                 var args = new MonitoringViewModelArguments(transmitterViewModel, m_NfcConnectionService);
                 NavigationManager.NavigateTo(typeof(MonitoringViewModel), args, true);
             }

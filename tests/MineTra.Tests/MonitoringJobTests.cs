@@ -11,33 +11,28 @@ namespace MineTra.Tests
     {
         private const string Serial = "A10010";
 
-        private readonly System.Collections.Generic.List<PhoneSession> m_Phones = new System.Collections.Generic.List<PhoneSession>();
+        private PhoneSession m_Phone;
 
-        // The app of each phone lives on in this process: the tag goes, and the user goes back to the main menu, so
-        // that no page keeps polling into the next test.
+        // The app lives on in this process (the phone's static parts with it, as after a restart): the tag goes, and
+        // the user goes back to the main menu, so that no page keeps polling into the next test.
         public void Dispose()
         {
-            foreach (var phone in m_Phones)
-            {
-                phone.Do("nfc away");
-                for (int i = 0; i < 3 && !phone.Screen.Contains("[New Configuration]"); i++)
-                    phone.Do("back");
-            }
+            if (m_Phone == null)
+                return;
+            m_Phone.Do("nfc away");
+            for (int i = 0; i < 3 && !m_Phone.Screen.Contains("[New Configuration]"); i++)
+                m_Phone.Do("back");
         }
 
         private PhoneSession Start()
         {
-            var phone = PhoneSession.Start();
-            m_Phones.Add(phone);
-            return phone;
+            return m_Phone = PhoneSession.Start();
         }
 
         // From the main menu to the monitoring page of a Bluetooth transmitter, past the one-time tip.
         private PhoneSession MonitorOverBluetooth(PhoneSession phone = null)
         {
-            phone = phone ?? Start();
-            if (!m_Phones.Contains(phone))
-                m_Phones.Add(phone);
+            m_Phone = phone = phone ?? Start();
             phone.Do("ble TT33 " + Serial);
             phone.Tap("Monitoring");
             phone.Tap("row: A1001.0");
@@ -45,6 +40,16 @@ namespace MineTra.Tests
             if (phone.Screen.Contains("-- dialog: Tip --"))
                 phone.Do("ok");
             phone.WaitFor("Loop Current");
+            return phone;
+        }
+
+        // The settings' temperature unit becomes °F.
+        private static PhoneSession InFahrenheit(PhoneSession phone)
+        {
+            phone.Tap("menu: Settings");
+            phone.Do("pick " + phone.Number("picker: °C") + " 1");
+            phone.Do("back");
+            phone.WaitFor("New Configuration");
             return phone;
         }
 
@@ -66,10 +71,7 @@ namespace MineTra.Tests
         [Fact]
         public void BluetoothValuesArriveEachSecondInTheSettingsUnitWithAPointEach()
         {
-            var phone = Start();
-            phone.Tap("menu: Settings");
-            phone.Do("pick " + phone.Number("picker: °C") + " 1");
-            phone.Do("back");
+            var phone = InFahrenheit(Start());
             MonitorOverBluetooth(phone);
             phone.WaitFor("71.6 °F, Loop Current: 7.520 mA");
 
@@ -83,7 +85,6 @@ namespace MineTra.Tests
             phone.Do("sensor " + Serial + " 373.15");
             phone.WaitFor("212.0 °F, Loop Current: 20.000 mA");
         }
-    
 
         [Fact]
         public void ToggleSwitchesChartAndNumbersWhoseMinimumMaximumAndMeanFollowTheValues()
@@ -132,7 +133,7 @@ namespace MineTra.Tests
             Assert.DoesNotContain("Sensor", phone.Screen);
 
             phone.Do("sensor " + Serial + " open");
-            var open = phone.WaitFor("Sensor open");
+            phone.WaitFor("Sensor open");
             phone.WaitFor("850.00 °C, Loop Current: 22.000 mA");
 
             phone.Do("sensor " + Serial + " short");
@@ -145,19 +146,19 @@ namespace MineTra.Tests
         }
 
         [Fact]
-        public void NfcMonitoringOfAPoweredTagShowsTheValuesOnTheChart()
+        public void NfcMonitoringOfAPoweredTagShowsTheValuesInTheSettingsUnitOnTheChart()
         {
-            var phone = Start();
+            var phone = InFahrenheit(Start());
             phone.Tap("Monitoring");
             phone.WaitFor("== Scan and connect ==");
             phone.Do("nfc TT33 A20010");
             phone.WaitFor("-- dialog: Tip --");
             phone.Do("ok");
-            phone.WaitFor("22.00 °C, Loop Current: 7.520 mA");
+            phone.WaitFor("71.6 °F, Loop Current: 7.520 mA");
 
             var transmitter = phone.Host.Transmitter("A20010");
             phone.Do("sensor A20010 300.15");
-            phone.WaitFor("27.00 °C, Loop Current: 8.320 mA");
+            phone.WaitFor("80.6 °F, Loop Current: 8.320 mA");
             Assert.InRange(transmitter.Polls - Points(phone), 0, 1);
             Assert.True(Points(phone) >= 2);
         }
@@ -269,15 +270,20 @@ namespace MineTra.Tests
             var phone = MonitorOverBluetooth();
             var transmitter = phone.Host.Transmitter(Serial);
             phone.Tap("[Simulation]");
-            foreach (var (current, sent) in new[] { ("1.99", (double?)null), ("2", 2.0), ("20.01", 2.0), ("20", 20.0) })
+            foreach (var (current, taken) in new[] { ("1.99", false), ("2", true), ("20.01", false), ("20", true) })
             {
+                var before = transmitter.SimulatedCurrent;
                 phone.Type("entry:", current);
                 phone.Tap("Start Simulation");
-                if (sent == transmitter.SimulatedCurrent)
-                    Thread.Sleep(500);
+                if (taken)
+                {
+                    Until(() => transmitter.SimulatedCurrent == double.Parse(current, System.Globalization.CultureInfo.InvariantCulture));
+                }
                 else
-                    Until(() => transmitter.SimulatedCurrent == sent);
-                Assert.Equal(sent, transmitter.SimulatedCurrent);
+                {
+                    Thread.Sleep(500);
+                    Assert.Equal(before, transmitter.SimulatedCurrent);
+                }
                 Assert.Contains("== Configure Simulation ==", phone.Screen);
             }
         }
