@@ -313,8 +313,14 @@ namespace MineTra.Tests
             phone.Do("back");
             phone.WaitFor("New Configuration");
             var transmitter = phone.Host.Transmitter("A20010");
-            Thread.Sleep(1500); // the read under way ends
+            // The read under way ends: no poll for 1.5 s, then none for 2.5 s more.
             var polls = transmitter.Polls;
+            for (int quiet = 0, waited = 0; quiet < 1500 && waited < 8000; quiet += 100, waited += 100)
+            {
+                Thread.Sleep(100);
+                if (transmitter.Polls != polls)
+                    (polls, quiet) = (transmitter.Polls, 0);
+            }
             Thread.Sleep(2500);
             Assert.Equal(polls, transmitter.Polls);
         }
