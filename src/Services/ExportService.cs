@@ -227,14 +227,13 @@ namespace MineTra.Services
 
             var pen = new XPen(textColor);
             gfx.DrawLine(pen, new XPoint(300, 770), new XPoint(500, 770));
-            // The PDF is attached with the .tcf content type rather than a PDF one.
             var attachmentName = "Configuration " + transmitter.Metadata.Name + " " + DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss") + ".pdf";
             var attachmentPath = Path.Combine(m_MessageService.PathForAttachments, attachmentName);
             document.Save(attachmentPath);
             if (m_MessageService.CanSendEmail)
             {
                 var email = m_MessageService.NewEmailMessageBuilder()
-                    .WithAttachment(attachmentPath, ContentType)
+                    .WithAttachment(attachmentPath, "application/pdf")
                     .To(m_AppInfoService.ContactEmail)
                     .Subject(attachmentName)
                     .Build();

@@ -379,9 +379,7 @@ namespace MineTra.Services
 
                     // Text from the prompt is used as given; an empty answer gives an empty file
                     // name here.
-                    project.Name = result.Text;
-
-                    fileName = System.IO.Path.ChangeExtension(project.Name, Constants.ProjectFileExtension);
+                    fileName = System.IO.Path.ChangeExtension(result.Text, Constants.ProjectFileExtension);
                     if (await storageFolder.CheckExistsAsync(fileName) == ExistenceCheckResult.FileExists)
                     {
                         var confirm = await m_DialogService.ConfirmAsync("Configuration name already exists, overwrite?", "Warning", "Yes", "No");
@@ -390,6 +388,9 @@ namespace MineTra.Services
                             return false;
                         }
                     }
+
+                    // Named only once confirmed, so a refused overwrite leaves the project unnamed.
+                    project.Name = result.Text;
                 }
                 else
                 {

@@ -70,6 +70,9 @@ namespace MineTra.Transmitters
         uint m_HartSerialNumber;
         string m_HartLongTag;
         ushort m_HartPollingAddress;
+        double m_SpanLowCurrentLoopValue;
+        double m_SpanHighCurrentLoopValue;
+        byte m_OutputInverted;
 
         public abstract void UpdateFromDeviceStatus(DeviceStatusData deviceStatus);
 
@@ -470,22 +473,22 @@ namespace MineTra.Transmitters
         //------------------------------------------------------------
         public double SpanLowCurrentLoopValue
         {
-            get;
-            set;
+            get { return m_SpanLowCurrentLoopValue; }
+            set { SetProperty(ref m_SpanLowCurrentLoopValue, value); }
         }
 
         //------------------------------------------------------------
         public double SpanHighCurrentLoopValue
         {
-            get;
-            set;
+            get { return m_SpanHighCurrentLoopValue; }
+            set { SetProperty(ref m_SpanHighCurrentLoopValue, value); }
         }
 
         //------------------------------------------------------------
         public byte OutputInverted
         {
-            get;
-            set;
+            get { return m_OutputInverted; }
+            set { SetProperty(ref m_OutputInverted, value); }
         }
 
         //------------------------------------------------------------

@@ -61,7 +61,8 @@ namespace MineTra.ViewModels
         // all of them so their wire counts form the Wires list.
         var sensorTypes = TransmitterViewModel.Transmitter.SensorTypes
             .Where(type => type.Name == m_SelectedSensorTypeName);
-        var sensorType = sensorTypes.FirstOrDefault();
+        // The current sensor type is kept when it has this name, so opening the page changes nothing.
+        var sensorType = sensorTypes.FirstOrDefault(type => type == TransmitterViewModel.SensorType) ?? sensorTypes.FirstOrDefault();
         TransmitterViewModel.SensorType = sensorType;
         // FirstOrDefault returns null when no sensor type has this name, and this line then
         // throws; only names taken from Transmitter.SensorTypes are valid.

@@ -380,6 +380,11 @@ namespace MineTra.ViewModels
             get { return Transmitter.IsErrorCorrectionEnabled; }
             set
             {
+                if (Transmitter.IsErrorCorrectionEnabled == value)
+                {
+                    return;
+                }
+
                 Transmitter.IsErrorCorrectionEnabled = value;
                 OnPropertyChanged(nameof(IsErrorCorrectionEnabled));
                 RaiseDerivedProperties();
@@ -502,6 +507,11 @@ namespace MineTra.ViewModels
         // A valid text is written through; an invalid one is kept for display and leaves the transmitter as it is.
         private void SetText(string propertyName, string text, bool isValid, Action write)
         {
+            if (IsShown(propertyName, text))
+            {
+                return;
+            }
+
             if (isValid)
             {
                 m_InvalidTexts.Remove(propertyName);
@@ -514,6 +524,13 @@ namespace MineTra.ViewModels
             RaiseDerivedProperties();
         }
 
+        // A two-way binding writes back the text it has just been given; that is no edit (and must not make the
+        // configuration dirty).
+        private bool IsShown(string propertyName, string text)
+        {
+            return (string)GetType().GetProperty(propertyName).GetValue(this) == text;
+        }
+
         private bool IsValid(string propertyName, bool isStoredValueValid)
         {
             return !m_InvalidTexts.ContainsKey(propertyName) && isStoredValueValid;
@@ -523,6 +540,11 @@ namespace MineTra.ViewModels
         // stored value; so a range can move past its old span in either order.
         private void SetRange(string propertyName, string text)
         {
+            if (IsShown(propertyName, text))
+            {
+                return;
+            }
+
             m_InvalidTexts[propertyName] = text;
             CheckRange(out var isLowerValid, out var isUpperValid, out var lower, out var upper);
             if (isLowerValid && isUpperValid)

@@ -76,7 +76,7 @@ namespace MineTra.Host
             switch (element)
             {
                 case Label label:
-                    var text = Clean(label.Text ?? label.FormattedText?.ToString());
+                    var text = Marked(label.TextColor, Clean(label.Text ?? label.FormattedText?.ToString()));
                     if (text.Length > 0)
                         Add(label, text, TapOf(label));
                     return;
@@ -85,7 +85,7 @@ namespace MineTra.Host
                     return;
                 case Entry entry:
                     var shown = string.IsNullOrEmpty(entry.Text) ? "(" + Clean(entry.Placeholder) + ")" : entry.Text;
-                    Add(entry, "entry: " + shown, null).Entry = entry;
+                    Add(entry, Marked(entry.TextColor, "entry: " + shown), null).Entry = entry;
                     return;
                 case Xamarin.Forms.Picker picker:
                     var selected = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "-";
@@ -131,7 +131,13 @@ namespace MineTra.Host
                     var cell = CellOf(list, list.ItemTemplate, row);
                     int g = groupIndex, i = index;
                     var caption = string.Join(" | ", Texts(cell));
-                    Add(cell, "row: " + (caption.Length > 0 ? caption : Clean(row.ToString())), () => list.NotifyRowTapped(g, i, cell));
+                    // A row whose view takes its own taps (a control with a command): a finger on the row reaches that
+                    // control, and the other such controls inside it (e.g. a menu button) are its row menu.
+                    var controls = Commanded(cell).ToList();
+                    Action tap = controls.Count > 0 ? () => m_Touch(controls[0]) : (Action)(() => list.NotifyRowTapped(g, i, cell));
+                    Add(cell, "row: " + (caption.Length > 0 ? caption : Clean(row.ToString())), tap);
+                    foreach (var control in controls.Skip(1))
+                        Add(control, "  row menu: " + Caption(control), () => m_Touch(control));
                     foreach (var action in cell.ContextActions)
                         Add(action, "  row menu: " + Clean(action.Text), () => ((IMenuItemController)action).Activate());
                     index++;
@@ -170,6 +176,8 @@ namespace MineTra.Host
             else if (element is Switch toggle)
                 own = toggle.IsToggled ? "(on)" : "(off)";
             own = Clean(own);
+            if (own.Length > 0 && element is Label ownLabel)
+                own = Marked(ownLabel.TextColor, own);
             if (own.Length > 0)
                 yield return own;
             var children = element is ViewCell viewCell ? new Element[] { viewCell.View } : ((IElementController)element).LogicalChildren.ToArray();
@@ -178,10 +186,30 @@ namespace MineTra.Host
                     yield return text;
         }
 
+        // The visible controls with a command inside element, outermost first.
+        private static IEnumerable<ContentViewControl> Commanded(Element element)
+        {
+            if (element == null || element is VisualElement visual && !visual.IsVisible)
+                yield break;
+            if (element is ContentViewControl control && control.Command != null)
+                yield return control;
+            var children = element is ViewCell viewCell ? new Element[] { viewCell.View } : ((IElementController)element).LogicalChildren.ToArray();
+            foreach (var child in children)
+                foreach (var inner in Commanded(child))
+                    yield return inner;
+        }
+
         private static string Caption(View view)
         {
             if (view is Image image && image.Source is FileImageSource file)
                 return "image " + file.File;
+            // An icon-only button: the key of its glyph in the app's resources (e.g. "Save").
+            if (view is ContentViewControl control && !string.IsNullOrEmpty(control.Icon) && Application.Current != null)
+            {
+                var key = Application.Current.Resources.Keys.FirstOrDefault(k => Application.Current.Resources[k] as string == control.Icon);
+                if (key != null)
+                    return "icon " + key;
+            }
             return view.GetType().Name;
         }
 
@@ -221,6 +249,15 @@ namespace MineTra.Host
             m_Items.Add(item);
             m_Text.AppendLine("[" + item.Number + "] " + text);
             return item;
+        }
+
+        // The app's validity indication: text in its WarningColor (an invalid value's header or input) gets "(!)".
+        private static string Marked(Color color, string text)
+        {
+            object warning = null;
+            if (text.Length > 0 && (Application.Current?.Resources.TryGetValue("WarningColor", out warning) ?? false) && warning is Color c && c == color)
+                return text + " (!)";
+            return text;
         }
 
         // Text without the glyphs of the icon font (the private use area) and without line breaks.
