@@ -206,8 +206,14 @@ namespace MineTra.Services
                 return false;
             }
 
-            // An existing target is overwritten only after the user agrees; renaming to the same
-            // name also hits this check.
+            // Renaming to the same name changes nothing; going on, the rename's delete of the old
+            // name would remove the configuration.
+            if (isRename && fileName == projectName)
+            {
+                return false;
+            }
+
+            // An existing target is overwritten only after the user agrees.
             if (await storageFolder.CheckExistsAsync(System.IO.Path.ChangeExtension(fileName, Constants.ProjectFileExtension)) == ExistenceCheckResult.FileExists)
             {
                 var confirm = await m_DialogService.ConfirmAsync("Configuration name already exists, overwrite?", "Warning", "Yes", "No");

@@ -95,7 +95,7 @@ namespace MineTra.Host
                         if (!string.IsNullOrEmpty(dialog.Message))
                             text += MineTra.Host.Screen.Clean(dialog.Message) + "\n";
                         if (dialog.IsPrompt)
-                            text += "(prompt: " + dialog.Text + ")\n";
+                            text += "(prompt: " + (string.IsNullOrEmpty(dialog.Text) && !string.IsNullOrEmpty(dialog.Placeholder) ? "(" + dialog.Placeholder + ")" : dialog.Text) + ")\n";
                         if (dialog.Buttons.Length > 0)
                             text += string.Join(" ", dialog.Buttons.Select(button => "<" + button + ">")) + "\n";
                     }

@@ -125,6 +125,8 @@ namespace MineTra.Host
                 if (list.IsGroupingEnabled && list.GroupHeaderTemplate != null)
                     foreach (var text in Texts(CellOf(list, list.GroupHeaderTemplate, group)))
                         m_Text.AppendLine("  -- " + text + " --");
+                else if (list.IsGroupingEnabled && list.GroupDisplayBinding is Binding display)
+                    m_Text.AppendLine("  -- " + Clean(group.GetType().GetProperty(display.Path)?.GetValue(group)?.ToString()) + " --");
                 int index = 0;
                 foreach (var row in ((IEnumerable)group).Cast<object>().ToList())
                 {

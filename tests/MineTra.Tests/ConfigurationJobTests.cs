@@ -312,7 +312,7 @@ namespace MineTra.Tests
             phone.Tap("My Configurations");
             phone.Tap("row menu");
             phone.Tap("Duplicate configuration");
-            phone.WaitFor("Enter new configuration name");
+            phone.WaitFor("(prompt: (Pump(1)))");
             phone.Do("ok");
             phone.WaitFor("row: Pump(1) | TT 33");
 
@@ -543,6 +543,26 @@ namespace MineTra.Tests
             var configuration = phone.WaitFor("== Configuration ==");
             Assert.Contains("Transmitter / Serial number TT 33", configuration);
             Assert.Contains("Tag / User sign PUMP7", configuration);
+        }
+
+        [Fact]
+        public void RenamingToTheSameNameKeepsTheConfiguration()
+        {
+            var phone = PhoneSession.Start();
+            SaveNew(phone, "TT 33", "Pump", "PUMP7");
+            phone.Tap("My Configurations");
+            phone.Tap("row menu");
+            phone.Tap("Rename configuration");
+            phone.WaitFor("Enter new configuration name");
+            phone.Do("answer Pump");
+            if (phone.Screen.Contains("overwrite?"))
+                phone.Do("yes");
+            phone.WaitForGone("-- dialog:");
+
+            var again = phone.Restart();
+            again.Tap("My Configurations");
+            again.Tap("row: Pump");
+            again.WaitFor("Tag / User sign PUMP7");
         }
 
         [Fact]

@@ -104,5 +104,14 @@ namespace MineTra.Tests
                 Thread.Sleep(50);
             }
         }
+
+        // The app's background work (Task.Run, e.g. loading the transmitter catalogue at start) shares the thread pool
+        // with the test runner and the phones of earlier tests; enough threads from the start, so it does not wait
+        // for the pool to grow.
+        static PhoneSession()
+        {
+            ThreadPool.GetMinThreads(out var workers, out var ports);
+            ThreadPool.SetMinThreads(Math.Max(workers, 16), ports);
+        }
     }
 }
