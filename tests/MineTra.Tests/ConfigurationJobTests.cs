@@ -555,8 +555,6 @@ namespace MineTra.Tests
             phone.Tap("Rename configuration");
             phone.WaitFor("Enter new configuration name");
             phone.Do("answer Pump");
-            if (phone.Screen.Contains("overwrite?"))
-                phone.Do("yes");
             phone.WaitForGone("-- dialog:");
 
             var again = phone.Restart();
