@@ -206,8 +206,14 @@ namespace MineTra.Services
                 return false;
             }
 
-            // An existing target is overwritten only after the user agrees; renaming to the same
-            // name also hits this check.
+            // Renaming to the same name changes nothing; going on, the rename's delete of the old
+            // name would remove the configuration.
+            if (isRename && fileName == projectName)
+            {
+                return false;
+            }
+
+            // An existing target is overwritten only after the user agrees.
             if (await storageFolder.CheckExistsAsync(System.IO.Path.ChangeExtension(fileName, Constants.ProjectFileExtension)) == ExistenceCheckResult.FileExists)
             {
                 var confirm = await m_DialogService.ConfirmAsync("Configuration name already exists, overwrite?", "Warning", "Yes", "No");
@@ -379,9 +385,7 @@ namespace MineTra.Services
 
                     // Text from the prompt is used as given; an empty answer gives an empty file
                     // name here.
-                    project.Name = result.Text;
-
-                    fileName = System.IO.Path.ChangeExtension(project.Name, Constants.ProjectFileExtension);
+                    fileName = System.IO.Path.ChangeExtension(result.Text, Constants.ProjectFileExtension);
                     if (await storageFolder.CheckExistsAsync(fileName) == ExistenceCheckResult.FileExists)
                     {
                         var confirm = await m_DialogService.ConfirmAsync("Configuration name already exists, overwrite?", "Warning", "Yes", "No");
@@ -390,6 +394,9 @@ namespace MineTra.Services
                             return false;
                         }
                     }
+
+                    // Named only once confirmed, so a refused overwrite leaves the project unnamed.
+                    project.Name = result.Text;
                 }
                 else
                 {

@@ -11,10 +11,9 @@ namespace MineTra.Tests
             phone.Do("type " + phone.Number("entry:", label) + " " + text);
         }
 
-        // The Configuration page's send button, the second of its three buttons.
         private static void TapSend(PhoneSession phone)
         {
-            phone.Do("tap " + (phone.Number("ImageButtonEx") + 1));
+            phone.Tap("icon Send");
         }
 
         private static PhoneSession ReadConfiguration(string type, string serial, string row)
