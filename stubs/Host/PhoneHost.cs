@@ -81,6 +81,25 @@ namespace MineTra.Host
             });
         }
 
+        // The user leaves the app: back until it closes, then the activity stops; so an earlier app in this process
+        // no longer takes the tags and transmitters of the next one.
+        public void Close()
+        {
+            for (var presses = 0; presses < 20 && !IsClosed; presses++)
+            {
+                m_Loop.Invoke(() => { m_Dialogs.Clear(); Back(); });
+                Settle(50, 2000);
+            }
+            m_Loop.Invoke(() =>
+            {
+                var activity = Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity;
+                activity?.PerformPause();
+                activity?.PerformStop();
+            });
+            Settle(300);
+            Phone.ShowDialog = dialog => { };
+        }
+
         // The screen as text: the page, then any open dialog over it.
         public string Screen
         {

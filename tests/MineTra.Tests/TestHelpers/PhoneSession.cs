@@ -15,10 +15,14 @@ namespace MineTra.Tests
     /// </summary>
     public class PhoneSession
     {
+        private static PhoneSession s_Current;
+
         private readonly StringWriter m_Output = new StringWriter();
 
         private PhoneSession(string dataFolder, string file)
         {
+            s_Current?.Host.Close();
+            s_Current = this;
             DataFolder = dataFolder;
             Environment.SetEnvironmentVariable("MINETRA_DATA", dataFolder);
             Host = new PhoneHost(m_Output);
