@@ -26,6 +26,7 @@ namespace MineTra.Host
         private readonly List<string> m_Records = new List<string>();
         private readonly Dictionary<string, TransmitterState> m_Transmitters = new Dictionary<string, TransmitterState>();
         private readonly Dictionary<string, BlePeripheral> m_Peripherals = new Dictionary<string, BlePeripheral>();
+        private readonly Dictionary<string, NfcTag> m_Tags = new Dictionary<string, NfcTag>();
         private readonly TextWriter m_Output;
         private NfcTag m_Tag;
         private int m_NextSerial = 1001;
@@ -58,6 +59,7 @@ namespace MineTra.Host
             Phone.Record = Record;
             Phone.ShowDialog = ShowDialog;
             Phone.Changed = () => { };
+            (Phone.Tag as NfcTag)?.Away(); // a tag at an earlier phone (an earlier Host in this process) is not at this one
             Phone.Tag = null;
             Phone.Peripherals.Clear();
             Activity.ActivityStarter = (type, intent) => m_Loop.Post(() => Activity.Launch(type, intent));
@@ -267,7 +269,8 @@ namespace MineTra.Host
             return state;
         }
 
-        // nfc TYPE [SERIAL] [offline] | nfc unknown | nfc away
+        // nfc TYPE [SERIAL] [offline] | nfc unknown | nfc away. A serial keeps its tag and the tag's memory; brought
+        // without offline the transmitter is powered, and on power-up takes a request left there while it had none.
         private void Nfc(string[] words)
         {
             if (words[0] == "away")
@@ -280,9 +283,17 @@ namespace MineTra.Host
             m_Tag?.Away();
             var offline = words.Contains("offline");
             var serial = words.Skip(1).FirstOrDefault(word => word != "offline");
-            m_Tag = words[0] == "unknown"
-                ? new NfcTag(TransmitterOf("TT33", "unknown"), !offline, new byte[] { 0x05, 1, 2, 3, 4, 5, 6 })
-                : new NfcTag(TransmitterOf(words[0], serial), !offline);
+            if (words[0] == "unknown")
+                m_Tag = new NfcTag(TransmitterOf("TT33", "unknown"), !offline, new byte[] { 0x05, 1, 2, 3, 4, 5, 6 });
+            else
+            {
+                var state = TransmitterOf(words[0], serial);
+                if (m_Tags.TryGetValue(state.SerialNumber, out var tag))
+                    tag.Powered = !offline;
+                else
+                    m_Tags[state.SerialNumber] = tag = new NfcTag(state, !offline);
+                m_Tag = tag;
+            }
             m_Tag.Arrive();
             Phone.Tag = m_Tag;
             m_Loop.Invoke(() => Android.Nfc.NfcAdapter.Default.DispatchTag(new Android.Nfc.Tag(m_Tag)));
