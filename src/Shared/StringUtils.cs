@@ -13,9 +13,12 @@ namespace Minetra.Util.Shared
             return s == null || s.Length <= max ? s : s.Substring(0, max);
         }
 
+        /// <summary>
+        /// Case-insensitive; null counts as empty (a string never set reads back from a tag as empty).
+        /// </summary>
         public static bool EqualsNoCase(string a, string b)
         {
-            return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(a ?? "", b ?? "", StringComparison.OrdinalIgnoreCase);
         }
 
         public static bool IsAscii(string s)

@@ -65,9 +65,11 @@ namespace MineTra.Tests
         public void ConfigurationSentOfflineIsPendingUntilPowerUp()
         {
             var phone = Start();
-            Read(phone, "nfc TT33 W2 offline");
+            New(phone, "TT 33");
             TypeTag(phone, "TANK 7");
             Send(phone);
+            phone.WaitFor(Waiting);
+            phone.Do("nfc TT33 W2 offline");
             phone.WaitFor("Write to another one?");
             Home(phone);
 
