@@ -21,48 +21,12 @@ namespace MineTra.Controls
 
         public Picker()
         {
-            var grid = new Grid { Padding = new Thickness(4, 0, 4, 0), RowSpacing = 0 };
-            grid.RowDefinitions.Add(new RowDefinition { Height = 49 });
-            grid.RowDefinitions.Add(new RowDefinition { Height = 1 });
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 45 });
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 25 });
-
-            var icon = new IconLabel
-            {
-                VerticalOptions = LayoutOptions.Center,
-                HorizontalOptions = LayoutOptions.Center,
-                Orientation = Enums.ImageOrientation.ImageCentered
-            };
-            icon.SetBinding(Label.TextProperty, new Binding(nameof(Icon), source: this));
-            icon.SetBinding(Label.FontSizeProperty, new Binding(nameof(IconSize), source: this));
-            icon.SetBinding(Label.TextColorProperty, new Binding(nameof(IconColor), source: this));
-            grid.Children.Add(icon, 0, 0);
-            Grid.SetRowSpan(icon, 2);
-
-            var header = new Label
-            {
-                VerticalOptions = LayoutOptions.Start,
-                HorizontalOptions = LayoutOptions.StartAndExpand,
-                Margin = new Thickness(0, 4, 0, 0)
-            };
-            header.SetBinding(Label.TextProperty, new Binding(nameof(Header), source: this));
-            header.SetBinding(Label.FontSizeProperty, new Binding(nameof(HeaderTextSize), source: this));
-            header.SetBinding(Label.TextColorProperty, new Binding(nameof(HeaderColor), source: this));
-            grid.Children.Add(header, 1, 0);
-
             m_Picker = new BindablePicker { VerticalOptions = LayoutOptions.End, HorizontalOptions = LayoutOptions.FillAndExpand };
             m_Picker.SetDynamicResource(StyleProperty, "BindablePickerStyle");
             m_Picker.SetBinding(Xamarin.Forms.Picker.TitleProperty, new Binding(nameof(Header), source: this));
             m_Picker.SetBinding(IsEnabledProperty, new Binding(nameof(IsEnabled), source: this));
             m_Picker.PropertyChanged += OnPickerPropertyChanged;
-            grid.Children.Add(m_Picker, 1, 0);
-
-            var separator = new BoxView { VerticalOptions = LayoutOptions.End, HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 0.5 };
-            separator.SetDynamicResource(BoxView.ColorProperty, "ControlSeparatorLineColor");
-            grid.Children.Add(separator, 1, 1);
-
-            Content = grid;
+            Content = CreateRow(49, 4, m_Picker);
         }
 
         public IList ItemsSource

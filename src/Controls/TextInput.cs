@@ -22,36 +22,6 @@ namespace MineTra.Controls
 
         public TextInput()
         {
-            var grid = new Grid { Padding = new Thickness(4, 0, 4, 0), RowSpacing = 0 };
-            grid.RowDefinitions.Add(new RowDefinition { Height = 59 });
-            grid.RowDefinitions.Add(new RowDefinition { Height = 1 });
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 45 });
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 25 });
-
-            var icon = new IconLabel
-            {
-                VerticalOptions = LayoutOptions.Center,
-                HorizontalOptions = LayoutOptions.Center,
-                Orientation = Enums.ImageOrientation.ImageCentered
-            };
-            icon.SetBinding(Label.TextProperty, new Binding(nameof(Icon), source: this));
-            icon.SetBinding(Label.FontSizeProperty, new Binding(nameof(IconSize), source: this));
-            icon.SetBinding(Label.TextColorProperty, new Binding(nameof(IconColor), source: this));
-            grid.Children.Add(icon, 0, 0);
-            Grid.SetRowSpan(icon, 2);
-
-            var header = new Label
-            {
-                VerticalOptions = LayoutOptions.Start,
-                HorizontalOptions = LayoutOptions.StartAndExpand,
-                Margin = new Thickness(0, 8, 0, 0)
-            };
-            header.SetBinding(Label.TextProperty, new Binding(nameof(Header), source: this));
-            header.SetBinding(Label.FontSizeProperty, new Binding(nameof(HeaderTextSize), source: this));
-            header.SetBinding(Label.TextColorProperty, new Binding(nameof(HeaderColor), source: this));
-            grid.Children.Add(header, 1, 0);
-
             m_Entry = new Entry
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -75,13 +45,7 @@ namespace MineTra.Controls
                 VerticalOptions = LayoutOptions.End,
                 Children = { m_Entry, unit }
             };
-            grid.Children.Add(input, 1, 0);
-
-            var separator = new BoxView { VerticalOptions = LayoutOptions.End, HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 0.5 };
-            separator.SetDynamicResource(BoxView.ColorProperty, "ControlSeparatorLineColor");
-            grid.Children.Add(separator, 1, 1);
-
-            Content = grid;
+            Content = CreateRow(59, 8, input);
         }
 
         /// <summary>
