@@ -102,6 +102,19 @@ namespace Xamarin.Forms.Platform.Android
             return default(TNativeView);
         }
 
+        // A new element gets the native control of CreateNativeControl while the renderer has none.
+        protected override void OnElementChanged(ElementChangedEventArgs<TView> e)
+        {
+            base.OnElementChanged(e);
+
+            if (e.NewElement != null && Control == null)
+            {
+                var control = CreateNativeControl();
+                if (control != null)
+                    SetNativeControl(control);
+            }
+        }
+
         protected void SetNativeControl(TNativeView control)
         {
             Control = control;
@@ -128,14 +141,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             return new TextView(Context);
         }
-
-        protected override void OnElementChanged(ElementChangedEventArgs<Label> e)
-        {
-            base.OnElementChanged(e);
-
-            if (e.NewElement != null && Control == null)
-                SetNativeControl(CreateNativeControl());
-        }
     }
 
     public class EntryRenderer : ViewRenderer<Entry, EditText>
@@ -148,14 +153,6 @@ namespace Xamarin.Forms.Platform.Android
         protected override EditText CreateNativeControl()
         {
             return new EditText(Context);
-        }
-
-        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
-        {
-            base.OnElementChanged(e);
-
-            if (e.NewElement != null && Control == null)
-                SetNativeControl(CreateNativeControl());
         }
     }
 

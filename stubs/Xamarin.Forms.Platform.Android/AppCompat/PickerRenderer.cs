@@ -16,13 +16,5 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
         {
             return new EditText(Context);
         }
-
-        protected override void OnElementChanged(ElementChangedEventArgs<Picker> e)
-        {
-            base.OnElementChanged(e);
-
-            if (e.NewElement != null && Control == null)
-                SetNativeControl(CreateNativeControl());
-        }
     }
 }
