@@ -61,12 +61,7 @@ namespace MineTra.Tests
         [Fact]
         public void SensorTypeComesFromTheSensorListAndTakesPtXAndWireResistance()
         {
-            var phone = PhoneSession.Start();
-            NewConfiguration(phone, "TT 33");
-            phone.Tap("Sensor type");
-            phone.WaitFor("== Sensor settings ==");
-            phone.Tap("Sensor type");
-            phone.Tap("row: Pt X");
+            var phone = ChooseSensor("row: Pt X");
             phone.WaitFor("Pt X resistance");
             TypeInto(phone, "Pt X resistance", "500");
             TypeInto(phone, "Wire resistance", "2.5");
@@ -82,12 +77,7 @@ namespace MineTra.Tests
         [Fact]
         public void SensorTypeTakesAFixedColdJunctionTemperatureForAThermocouple()
         {
-            var phone = PhoneSession.Start();
-            NewConfiguration(phone, "TT 33");
-            phone.Tap("Sensor type");
-            phone.WaitFor("== Sensor settings ==");
-            phone.Tap("Sensor type");
-            phone.Tap("row: T/C type K");
+            var phone = ChooseSensor("row: T/C type K");
             phone.WaitFor("picker: Internal");
             Pick(phone, "Cold junction temperature types", 2);
             phone.WaitFor("Fixed cold junction temperature");
@@ -103,12 +93,7 @@ namespace MineTra.Tests
         [Fact]
         public void SensorTypeTakesCallendarVanDusenValues()
         {
-            var phone = PhoneSession.Start();
-            NewConfiguration(phone, "TT 33");
-            phone.Tap("Sensor type");
-            phone.WaitFor("== Sensor settings ==");
-            phone.Tap("Sensor type");
-            phone.Tap("row: Callendar Van Dusen");
+            var phone = ChooseSensor("row: Callendar Van Dusen");
             phone.WaitFor("Callendar Van Dusen R0");
             TypeInto(phone, "Callendar Van Dusen R0", "200");
             TypeInto(phone, "Callendar Van Dusen A", "3.9");
@@ -472,12 +457,7 @@ namespace MineTra.Tests
         [Fact]
         public void PtXAndWireResistanceOutOfRangeAreRefused()
         {
-            var phone = PhoneSession.Start();
-            NewConfiguration(phone, "TT 33");
-            phone.Tap("Sensor type");
-            phone.WaitFor("== Sensor settings ==");
-            phone.Tap("Sensor type");
-            phone.Tap("row: Pt X");
+            var phone = ChooseSensor("row: Pt X");
             phone.WaitFor("Pt X resistance");
             TypeInto(phone, "Pt X resistance", "5");
             TypeInto(phone, "Wire resistance", "30");
@@ -584,6 +564,18 @@ namespace MineTra.Tests
         //------------------------------------------------------------
         // helpers
         //------------------------------------------------------------
+        // A new TT 33 configuration on its Sensor settings page, with the sensor of that row chosen from the list.
+        private static PhoneSession ChooseSensor(string row)
+        {
+            var phone = PhoneSession.Start();
+            NewConfiguration(phone, "TT 33");
+            phone.Tap("Sensor type");
+            phone.WaitFor("== Sensor settings ==");
+            phone.Tap("Sensor type");
+            phone.Tap(row);
+            return phone;
+        }
+
         private static void NewConfiguration(PhoneSession phone, string type)
         {
             phone.Tap("New Configuration");

@@ -47,15 +47,7 @@ namespace MineTra.Tests
         [Fact]
         public void SentConfigurationShowsOnTheNextReadWithAHigherCounter()
         {
-            var phone = Start();
-            New(phone, "TT 33");
-            TypeTag(phone, "TANK 7");
-
-            Send(phone);
-            phone.WaitFor(Waiting);
-            phone.Do("nfc TT33 W1");
-            phone.WaitFor("Write to another one?");
-            Home(phone);
+            var phone = SendNew("nfc TT33 W1");
 
             Assert.Contains("Tag / User sign TANK 7", Read(phone, "nfc TT33 W1"));
             Assert.Equal(1, Counter(phone));
@@ -64,14 +56,7 @@ namespace MineTra.Tests
         [Fact]
         public void ConfigurationSentOfflineIsPendingUntilPowerUp()
         {
-            var phone = Start();
-            New(phone, "TT 33");
-            TypeTag(phone, "TANK 7");
-            Send(phone);
-            phone.WaitFor(Waiting);
-            phone.Do("nfc TT33 W2 offline");
-            phone.WaitFor("Write to another one?");
-            Home(phone);
+            var phone = SendNew("nfc TT33 W2 offline");
 
             // A read without power shows the pending configuration, still with the stored counter.
             Assert.Contains("Tag / User sign TANK 7", Read(phone, "nfc TT33 W2 offline"));
@@ -285,12 +270,26 @@ namespace MineTra.Tests
             phone.WaitFor("Tag / User sign " + tag);
         }
 
-        // The Configuration page's send button (icon only; the second of its three buttons).
+        // The Configuration page's send button.
         private static void Send(PhoneSession phone)
         {
-            var screen = phone.WaitFor("== Configuration ==");
-            phone.Do("tap " + (screen.Contains("icon Send") ? phone.Number("icon Send") : phone.Number("ImageButtonEx") + 1));
+            phone.WaitFor("== Configuration ==");
+            phone.Tap("icon Send");
             phone.WaitFor("== Scan and connect ==");
+        }
+
+        // A new TT 33 configuration with tag TANK 7 sent to the tag that nfc brings; then back to the main menu.
+        private PhoneSession SendNew(string nfc)
+        {
+            var phone = Start();
+            New(phone, "TT 33");
+            TypeTag(phone, "TANK 7");
+            Send(phone);
+            phone.WaitFor(Waiting);
+            phone.Do(nfc);
+            phone.WaitFor("Write to another one?");
+            Home(phone);
+            return phone;
         }
 
         // The tag taken away, back to the main menu, not saving the configuration.
