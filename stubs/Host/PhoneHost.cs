@@ -30,6 +30,7 @@ namespace MineTra.Host
         private readonly TextWriter m_Output;
         private NfcTag m_Tag;
         private int m_NextSerial = 1001;
+        private string m_Drawn;
 
         public PhoneHost(TextWriter output)
         {
@@ -110,6 +111,9 @@ namespace MineTra.Host
                 return m_Loop.Invoke(() =>
                 {
                     var text = IsClosed ? "(app closed)\n" : m_Screen.Render();
+                    if (!IsClosed && text != m_Drawn)
+                        m_Loop.Post(Draw);
+                    m_Drawn = text;
                     foreach (var dialog in m_Dialogs)
                     {
                         text += "-- dialog: " + MineTra.Host.Screen.Clean(dialog.Title) + " --\n";
@@ -234,17 +238,44 @@ namespace MineTra.Host
                 IsClosed = true;
         }
 
+        // The renderer registered for element (or a base type), made once and kept with it; null if none is registered.
+        private static IVisualElementRenderer RendererOf(VisualElement element)
+        {
+            var renderer = Platform.GetRenderer(element);
+            if (renderer == null)
+            {
+                renderer = Platform.CreateRendererWithContext(element, Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity);
+                if (renderer != null)
+                    Platform.SetRenderer(element, renderer);
+            }
+            return renderer;
+        }
+
+        // A changed screen, as Android draws it: each shown element gets its renderer, whose native view is laid out at
+        // the element's size (else the phone's, 1080 by 1920 pixels) and drawn.
+        private void Draw()
+        {
+            foreach (var element in m_Screen.Shown().ToList())
+            {
+                var view = RendererOf(element)?.View;
+                if (view == null)
+                    continue;
+                int width = element.Width > 0 ? (int)element.Width : 1080, height = element.Height > 0 ? (int)element.Height : 1920;
+                view.Layout(0, 0, width, height);
+                view.Draw(new Android.Graphics.Canvas(width, height));
+            }
+        }
+
         // A finger on element: through the renderer registered for it (or a base type), as Android delivers touches.
         private void Touch(VisualElement element)
         {
-            var renderer = Platform.GetRenderer(element) ?? Platform.CreateRendererWithContext(element, Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity);
+            var renderer = RendererOf(element);
             if (renderer == null)
             {
                 if (element is MineTra.Controls.ContentViewControl control && (control.Command?.CanExecute(control.CommandParameter) ?? false))
                     control.Command.Execute(control.CommandParameter);
                 return;
             }
-            Platform.SetRenderer(element, renderer);
             renderer.View.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, MetaKeyStates.None));
             renderer.View.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, 0, 0, MetaKeyStates.None));
         }

@@ -27,6 +27,7 @@ namespace MineTra.Host
         private readonly List<ScreenItem> m_Items = new List<ScreenItem>();
         private readonly StringBuilder m_Text = new StringBuilder();
         private readonly Dictionary<object, Cell> m_Cells = new Dictionary<object, Cell>();
+        private readonly List<Cell> m_ShownCells = new List<Cell>();
         private readonly Action<VisualElement> m_Touch;
 
         // touch: a finger on an element whose renderer takes touches.
@@ -58,6 +59,7 @@ namespace MineTra.Host
         {
             m_Items.Clear();
             m_Text.Clear();
+            m_ShownCells.Clear();
             var page = CurrentPage();
             if (page == null)
                 return "(no page)\n";
@@ -149,7 +151,33 @@ namespace MineTra.Host
             }
         }
 
+        // The visible elements of the page as last rendered, outermost first, the list rows shown included.
+        public IEnumerable<VisualElement> Shown()
+        {
+            return CurrentPage() is ContentPage content ? Shown(content.Content) : Enumerable.Empty<VisualElement>();
+        }
+
+        private IEnumerable<VisualElement> Shown(Element element)
+        {
+            if (element == null || element is VisualElement visual && !visual.IsVisible)
+                yield break;
+            if (element is VisualElement shown)
+                yield return shown;
+            IEnumerable<Element> children = element is ListView list ? m_ShownCells.Where(cell => cell.Parent == list)
+                : element is ViewCell viewCell ? new Element[] { viewCell.View } : ((IElementController)element).LogicalChildren.ToArray();
+            foreach (var child in children)
+                foreach (var inner in Shown(child))
+                    yield return inner;
+        }
+
         private Cell CellOf(ListView list, DataTemplate template, object item)
+        {
+            var cell = NewOrKept(list, template, item);
+            m_ShownCells.Add(cell);
+            return cell;
+        }
+
+        private Cell NewOrKept(ListView list, DataTemplate template, object item)
         {
             if (m_Cells.TryGetValue(item, out var cell) && cell.Parent == list)
                 return cell;

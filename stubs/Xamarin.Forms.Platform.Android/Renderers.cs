@@ -2,7 +2,7 @@
 // VisualElementRenderer<T>, ViewRenderer<TView, TNativeView>, ViewRenderer, LabelRenderer, EntryRenderer,
 // ElementChangedEventArgs<T>, ColorExtensions and Platform's renderer helpers. A renderer is a plain native view group:
 // SetElement runs OnElementChanged and forwards the element's property changes; a touch given to its DispatchTouchEvent
-// reaches OnInterceptTouchEvent and the native control. Nothing is measured or drawn.
+// reaches OnInterceptTouchEvent and the native control. The Host lays renderers out and draws them.
 using System;
 using System.ComponentModel;
 using Android.Content;

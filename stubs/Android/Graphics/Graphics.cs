@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android's Android.Graphics drawing types (Android platform): Canvas, Paint, Path, Rect, PointF,
-// Shader, LinearGradient, PorterDuff and Typeface as plain objects that keep what is set on them; nothing is drawn.
+// Shader, LinearGradient, PorterDuff and Typeface as plain objects that keep what is set on them; a canvas has the size
+// of the view that draws on it, and nothing is drawn.
 using System.IO;
 using Android.Content.Res;
 using MineTra.Stubs;
@@ -40,7 +41,12 @@ namespace Android.Graphics
 
     public class Canvas : Java.Lang.Object
     {
-        public Rect ClipBounds { get; } = new Rect();
+        public Canvas(int width, int height)
+        {
+            ClipBounds = new Rect(0, 0, width, height);
+        }
+
+        public Rect ClipBounds { get; }
 
         public void DrawPath(Path path, Paint paint)
         {

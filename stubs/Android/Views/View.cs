@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Views.View and ViewGroup (Android platform): plain views that keep what is set on
-// them (no drawing, no layout pass). A touch given to DispatchTouchEvent goes, as on Android, through a group's
+// them and their bounds; Draw runs OnDraw unless the view will not draw (a view group's default), no pixels. A touch given to DispatchTouchEvent goes, as on Android, through a group's
 // OnInterceptTouchEvent, then to its children from the top, then to the view's Touch handlers and OnTouchEvent.
 using System;
 using System.Collections.Generic;
@@ -78,6 +78,12 @@ namespace Android.Views
         {
         }
 
+        public void Draw(Canvas canvas)
+        {
+            if (!WillNotDraw)
+                OnDraw(canvas);
+        }
+
         protected virtual void OnDraw(Canvas canvas)
         {
         }
@@ -122,6 +128,7 @@ namespace Android.Views
         public ViewGroup(Context context)
             : base(context)
         {
+            SetWillNotDraw(true);
         }
 
         public int ChildCount => m_Children.Count;

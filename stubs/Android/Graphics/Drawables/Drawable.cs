@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android's Android.Graphics.Drawables and .Shapes (Android platform): drawables as plain objects that
-// keep their bounds, colour filter, padding and shader factory; nothing is drawn.
+// keep their bounds, colour filter, padding and shader factory; a shape drawn gets its shader for its size, and no
+// pixels.
 using Android.Graphics.Drawables.Shapes;
 
 namespace Android.Graphics.Drawables
@@ -54,9 +55,17 @@ namespace Android.Graphics.Drawables
 
         public Rect Padding { get; } = new Rect();
 
+        public Shader Shader { get; private set; }
+
         public void SetShaderFactory(ShaderFactory factory)
         {
             Factory = factory;
+        }
+
+        public override void Draw(Canvas canvas)
+        {
+            if (Factory != null)
+                Shader = Factory.Resize(Bounds.Right - Bounds.Left, Bounds.Bottom - Bounds.Top);
         }
 
         public void SetPadding(int left, int top, int right, int bottom)
