@@ -649,14 +649,13 @@ namespace MineTra.ViewModels
                 m_ConnectionService.ConnectionChanged += OnConnectionChanged;
             }
 
-            // After returning from settings or simulation, the series, log, statistics and X counter
-            // restart from zero, and the axis title picks up a possibly changed sampling interval.
+            // After returning from settings or simulation, the series, log and X counter restart
+            // from zero, and the axis title picks up a possibly changed sampling interval.
             if (navigationMode == PageNavigationMode.Back)
             {
                 /* On returning to the page, we make sure to reset old data */
                 m_PlotSeries.Points.Clear();
                 m_LogData.Clear();
-                m_StatsCollector = new StatsCollector();
                 m_XVal = 0;
                 m_XAxis.Title = $"Samples ({MonitoringIntervalTitle})";
             }

@@ -388,8 +388,8 @@ namespace MineTra.Host
             var state = m_Transmitters[words[0]];
             lock (state)
             {
-                if (Enum.TryParse<SensorCondition>(words[1], true, out var condition))
-                    state.Sensor = condition;
+                if (Enum.GetNames(typeof(SensorCondition)).Contains(words[1], StringComparer.OrdinalIgnoreCase))
+                    state.Sensor = Enum.Parse<SensorCondition>(words[1], true);
                 else
                     state.MeasuredValue = double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
             }

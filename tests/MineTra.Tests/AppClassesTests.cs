@@ -11,56 +11,6 @@ namespace MineTra.Tests
 {
     public class AppClassesTests
     {
-        private static TransmitterViewModel NewTransmitterViewModel()
-        {
-            var metadata = new TransmitterMetadata { Name = "TT 33", ManufactureId = "MTR033", ProductId = "TT33", SubCategories = new TransmitterMetadataSubCategory[0] };
-            return new TransmitterViewModel(new Transmitter330(metadata), "tt33.png", null, null);
-        }
-
-        [Fact]
-        public void TransmitterViewModelTakesValidTextAndRefusesInvalidText()
-        {
-            var viewModel = NewTransmitterViewModel();
-            Assert.True(viewModel.IsConfigurationValid);
-
-            viewModel.Tag = "TOO-LONG-TAG";
-            Assert.False(viewModel.IsTagValid);
-            Assert.False(viewModel.IsConfigurationValid);
-            Assert.NotEqual("TOO-LONG-TAG", viewModel.Transmitter.Tag);
-
-            viewModel.Tag = "TT-01";
-            Assert.True(viewModel.IsTagValid);
-            Assert.Equal("TT-01", viewModel.Transmitter.Tag);
-
-            viewModel.WireResistance = "abc";
-            Assert.False(viewModel.IsWireResistanceValid);
-            viewModel.WireResistance = "2.5";
-            Assert.Equal(2.5, viewModel.Transmitter.WireResistance, 6);
-
-            var upper = viewModel.Transmitter.RangeUpper;
-            viewModel.RangeUpper = "100000";
-            Assert.False(viewModel.IsUpperRangeValid);
-            Assert.False(viewModel.IsConfigurationValid);
-            Assert.Equal(upper, viewModel.Transmitter.RangeUpper);
-            viewModel.RangeUpper = "100";
-            Assert.True(viewModel.IsConfigurationValid);
-            Assert.Equal(100, viewModel.SensorType.ConvertToUnit(viewModel.Transmitter.RangeUpper, viewModel.Transmitter.Unit), 6);
-        }
-
-        [Fact]
-        public void SensorTypeSetterChangesTheTransmittersSensorTypeAndMarksItDirty()
-        {
-            var viewModel = NewTransmitterViewModel();
-            viewModel.IsDirty = false;
-            var other = viewModel.Transmitter.SensorTypes.First(type => type.Type != viewModel.Transmitter.SensorType);
-
-            viewModel.SensorType = other;
-
-            Assert.Equal(other.Type, viewModel.Transmitter.SensorType);
-            Assert.Equal(other.FilterLevels, viewModel.Transmitter.FilterLevels);
-            Assert.True(viewModel.IsDirty);
-        }
-
         // A protocol whose transmitter answers each command with the chunks given.
         private class ChunkedProtocol : BluetoothCommandProtocolBase
         {

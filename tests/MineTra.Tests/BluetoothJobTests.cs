@@ -154,27 +154,6 @@ namespace MineTra.Tests
         }
 
         [Fact]
-        public void MonitoringFollowsTheTransmitterAndEndsWhenItGoesOutOfRange()
-        {
-            var phone = PhoneSession.Start();
-            phone.Do("ble TT33 A12340");
-            phone.Tap("Monitoring");
-            phone.Tap("row: A1234.0");
-            phone.WaitFor("22.00 °C, Loop Current: 7.520 mA");
-            phone.Do("ok");
-
-            phone.Do("sensor A12340 310.15");
-            phone.WaitFor("37.00 °C, Loop Current: 9.920 mA");
-            phone.Do("sensor A12340 open");
-            phone.WaitFor("Sensor open");
-
-            phone.Do("ble away A12340");
-            phone.WaitFor("Connection Lost. Please exit Monitor View and try again!");
-            phone.Do("ok");
-            phone.WaitFor("New Configuration");
-        }
-
-        [Fact]
         public void WrongPasswordChangesNothing()
         {
             var phone = ReadConfiguration("TT33", "A12340", "A1234.0");

@@ -88,6 +88,11 @@ namespace MineTra.Tests
             phone.Tap("Sensor type");
             var page = phone.WaitFor("picker: Fixed");
             Assert.Contains("entry: 25", page);
+
+            // The Output filter offers the thermocouple's own levels.
+            phone.Do("back");
+            phone.Tap("Output");
+            Assert.Contains("picker: 3.3", phone.WaitFor("Current loop value"));
         }
 
         [Fact]
@@ -104,6 +109,13 @@ namespace MineTra.Tests
             var page = phone.WaitFor("Callendar Van Dusen R0");
             Assert.Equal("entry: 200", EntryAfter(page, "Callendar Van Dusen R0"));
             Assert.Equal("entry: 3.9", EntryAfter(page, "Callendar Van Dusen A"));
+
+            // Its sensor limits are -200 and 780 °C.
+            phone.Do("back");
+            phone.Tap("Range");
+            var range = phone.WaitFor("Upper sensor limit");
+            Assert.Matches(@"\] Lower sensor limit\n\[\d+\] -200 °C\n", range);
+            Assert.Matches(@"\] Upper sensor limit\n\[\d+\] 780 °C\n", range);
         }
 
         [Fact]

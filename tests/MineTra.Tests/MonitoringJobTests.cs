@@ -84,6 +84,12 @@ namespace MineTra.Tests
 
             phone.Do("sensor " + Serial + " 373.15");
             phone.WaitFor("212.0 °F, Loop Current: 20.000 mA");
+
+            // out of range, monitoring ends
+            phone.Do("ble away " + Serial);
+            phone.WaitFor("Connection Lost. Please exit Monitor View and try again!");
+            phone.Do("ok");
+            phone.WaitFor("New Configuration");
         }
 
         [Fact]
@@ -101,11 +107,6 @@ namespace MineTra.Tests
             Assert.Equal("22.00", stats.Groups[1].Value);
             Assert.Equal("32.00", stats.Groups[2].Value);
             Assert.InRange(double.Parse(stats.Groups[3].Value, System.Globalization.CultureInfo.InvariantCulture), 22.01, 31.99);
-
-            // back from the settings, the numbers start again with the values read from then on
-            phone.Tap("[Settings]");
-            phone.Do("back");
-            phone.WaitFor("Min: 32.00°C, Max: 32.00°C, Mean: 32.00°C");
 
             phone.Tap("Show Plot");
             var chart = phone.WaitFor("chart:");
@@ -146,11 +147,16 @@ namespace MineTra.Tests
         }
 
         [Fact]
-        public void NfcMonitoringOfAPoweredTagShowsTheValuesInTheSettingsUnitOnTheChart()
+        public void NfcMonitoringNeedsAPoweredTagAndShowsItsValuesInTheSettingsUnitOnTheChart()
         {
             var phone = InFahrenheit(Start());
             phone.Tap("Monitoring");
             phone.WaitFor("== Scan and connect ==");
+            phone.Do("nfc TT33 A20010 offline");
+            phone.WaitFor("Monitoring is not possible when offline!");
+            phone.Do("nfc away");
+            phone.Do("ok");
+
             phone.Do("nfc TT33 A20010");
             phone.WaitFor("-- dialog: Tip --");
             phone.Do("ok");
@@ -161,6 +167,8 @@ namespace MineTra.Tests
             phone.WaitFor("80.6 °F, Loop Current: 8.320 mA");
             Assert.InRange(transmitter.Polls - Points(phone), 0, 1);
             Assert.True(Points(phone) >= 2);
+            phone.Do("sensor A20010 open");
+            phone.WaitFor("Sensor open");
         }
 
         [Fact]

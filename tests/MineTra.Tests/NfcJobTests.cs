@@ -85,63 +85,6 @@ namespace MineTra.Tests
         }
 
         [Fact]
-        public void ChangedPasswordLocksTheTransmitter()
-        {
-            var phone = Start();
-            New(phone, "TT 33");
-            phone.Tap("Serial number");
-            phone.Tap("Change Password");
-            phone.WaitFor(Waiting);
-            phone.Do("nfc TT33 P1");
-            phone.WaitFor("-- dialog: Current Password --");
-            phone.Do("answer ");
-            phone.WaitFor("-- dialog: New Password --");
-            phone.Do("answer abcd");
-            phone.WaitFor("== Transmitter information ==");
-
-            phone.Do("back");
-            Send(phone);
-            phone.WaitFor("-- dialog: Transmitter is locked --");
-        }
-
-        [Theory]
-        [InlineData("abcd", "Write to another one?", 1u)]
-        [InlineData("zzzz", "-- dialog: Transmitter is locked --\nEnter Password. 4-8 characters ASCII or empty.\n(prompt: zzzz)", 0u)]
-        public void ALockedTransmitterTakesTheWriteWithTheRightPasswordAndAsksAgainForAWrongOne(string password, string then, uint counter)
-        {
-            var phone = Start();
-            Transmitter(phone, "TT33 P2").Password = "abcd";
-            New(phone, "TT 33");
-
-            Send(phone);
-            phone.WaitFor(Waiting);
-            phone.Do("nfc TT33 P2");
-            phone.WaitFor("-- dialog: Transmitter is locked --");
-            phone.Do("answer " + password);
-            phone.WaitFor(then);
-            Assert.Equal(counter, phone.Host.Transmitter("P2").ConfigCounter);
-        }
-
-        [Fact]
-        public void MonitoringNeedsAPoweredTransmitterAndFollowsItsValues()
-        {
-            var phone = Start();
-            phone.Tap("Monitoring");
-            phone.WaitFor(Waiting);
-            phone.Do("nfc TT33 M1 offline");
-            phone.WaitFor("Monitoring is not possible when offline!");
-            phone.Do("nfc away");
-            phone.Do("ok");
-
-            phone.Do("sensor M1 323.15");
-            phone.Do("nfc TT33 M1");
-            phone.WaitFor("== Monitoring ==");
-            phone.WaitFor("50.00 °C, Loop Current: 12.000 mA");
-            phone.Do("sensor M1 open");
-            phone.WaitFor("Sensor open");
-        }
-
-        [Fact]
         public void ATagThatIsNoTransmitterOrOfAnotherTypeIsRefusedAndTheWriteGoesOn()
         {
             var phone = Start();
@@ -195,11 +138,15 @@ namespace MineTra.Tests
             Assert.Equal(1, Counter(phone));
         }
 
-        [Fact]
-        public void APasswordChangeLeftWithoutPowerNeedsTheNewPasswordAndIsTakenAtPowerUp()
+        // A new password locks the transmitter at once, or one left without power at power-up; either way the next
+        // write needs it, and a wrong one is asked again.
+        [Theory]
+        [InlineData("")]
+        [InlineData(" offline")]
+        public void APasswordChangeNeedsTheNewPasswordForTheNextWrite(string power)
         {
             var phone = Start();
-            Read(phone, "nfc TT33 X1 offline");
+            Read(phone, "nfc TT33 X1" + power);
             phone.Tap("Serial number");
             phone.Tap("Change Password");
             phone.WaitFor("-- dialog: Current Password --");
@@ -239,16 +186,6 @@ namespace MineTra.Tests
         private static string New(PhoneSession phone, string type)
         {
             phone.Tap("New Configuration");
-            // The app loads its catalogue in the background at start; a list opened before that stays empty.
-            try
-            {
-                phone.WaitFor("row: " + type, 3000);
-            }
-            catch (Xunit.Sdk.XunitException)
-            {
-                phone.Do("back");
-                phone.Tap("New Configuration");
-            }
             phone.Tap("row: " + type);
             return phone.WaitFor("== Configuration ==");
         }
