@@ -5,7 +5,6 @@ namespace Android.App
 {
     public enum PendingIntentFlags
     {
-        UpdateCurrent = 0x08000000
     }
 
     public sealed class PendingIntent : Java.Lang.Object

@@ -21,10 +21,6 @@ namespace Android.Content
 
         private readonly Dictionary<string, Java.Lang.Object> m_Extras = new Dictionary<string, Java.Lang.Object>();
 
-        public Intent()
-        {
-        }
-
         public Intent(string action)
         {
             Action = action;
@@ -74,9 +70,6 @@ namespace Android.Content
     {
         public IntentFilter(string action)
         {
-            Action = action;
         }
-
-        public string Action { get; }
     }
 }

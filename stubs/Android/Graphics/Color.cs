@@ -5,7 +5,6 @@ namespace Android.Graphics
     {
         public static readonly Color Transparent = new Color(0);
         public static readonly Color White = new Color(unchecked((int)0xFFFFFFFF));
-        public static readonly Color Black = new Color(unchecked((int)0xFF000000));
 
         public Color(int argb)
         {

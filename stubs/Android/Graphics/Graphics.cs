@@ -61,8 +61,6 @@ namespace Android.Graphics
             EvenOdd
         }
 
-        private FillType m_FillType;
-
         public void MoveTo(float x, float y)
         {
         }
@@ -81,12 +79,6 @@ namespace Android.Graphics
 
         public void SetFillType(FillType fillType)
         {
-            m_FillType = fillType;
-        }
-
-        public FillType GetFillType()
-        {
-            return m_FillType;
         }
     }
 
@@ -99,10 +91,6 @@ namespace Android.Graphics
             FillAndStroke
         }
 
-        private Style m_Style;
-
-        public Color Color { get; set; } = Color.Black;
-
         public float StrokeWidth { get; set; }
 
         public Typeface Typeface { get; private set; }
@@ -113,17 +101,10 @@ namespace Android.Graphics
 
         public void SetARGB(int a, int r, int g, int b)
         {
-            Color = new Color((byte)r, (byte)g, (byte)b, (byte)a);
         }
 
         public void SetStyle(Style style)
         {
-            m_Style = style;
-        }
-
-        public Style GetStyle()
-        {
-            return m_Style;
         }
 
         public Typeface SetTypeface(Typeface typeface)
@@ -147,22 +128,7 @@ namespace Android.Graphics
     {
         public LinearGradient(float x0, float y0, float x1, float y1, int[] colors, float[] positions, TileMode tile)
         {
-            X0 = x0;
-            Y0 = y0;
-            X1 = x1;
-            Y1 = y1;
-            Colors = colors;
-            Positions = positions;
-            Tile = tile;
         }
-
-        public float X0 { get; }
-        public float Y0 { get; }
-        public float X1 { get; }
-        public float Y1 { get; }
-        public int[] Colors { get; }
-        public float[] Positions { get; }
-        public TileMode Tile { get; }
     }
 
     public class PorterDuff : Java.Lang.Object
@@ -185,16 +151,10 @@ namespace Android.Graphics
 
     public class Typeface : Java.Lang.Object
     {
-        public static readonly Typeface Default = new Typeface(null, TypefaceStyle.Normal);
-
-        private Typeface(string assetPath, TypefaceStyle style)
+        private Typeface(TypefaceStyle style)
         {
-            AssetPath = assetPath;
             Style = style;
         }
-
-        // The font file in the app's assets, null for the system font.
-        public string AssetPath { get; }
 
         public TypefaceStyle Style { get; }
 
@@ -202,7 +162,7 @@ namespace Android.Graphics
         {
             if (!File.Exists(System.IO.Path.Combine(Phone.AssetsFolder, path)))
                 throw new Java.Lang.RuntimeException("Font asset not found " + path);
-            return new Typeface(path, TypefaceStyle.Normal);
+            return new Typeface(TypefaceStyle.Normal);
         }
     }
 }

@@ -26,8 +26,6 @@ namespace Android.Nfc
 
         public bool IsEnabled { get; set; } = true;
 
-        public bool IsForegroundDispatchEnabled => m_DispatchActivity != null;
-
         public void EnableForegroundDispatch(Activity activity, PendingIntent intent, IntentFilter[] filters, string[][] techLists)
         {
             m_DispatchActivity = activity;

@@ -24,10 +24,7 @@ namespace Android.Text.Style
     {
         public TypefaceSpan(string family)
         {
-            Family = family;
         }
-
-        public string Family { get; }
 
         public virtual void UpdateDrawState(TextPaint ds)
         {

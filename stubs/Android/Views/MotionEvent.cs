@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Views.MotionEvent (Android platform): a touch with its action and position.
+// Stand-in for Mono.Android's Android.Views.MotionEvent (Android platform): a touch with its action.
 namespace Android.Views
 {
     public enum MotionEventActions
@@ -18,22 +18,16 @@ namespace Android.Views
 
     public sealed class MotionEvent : Java.Lang.Object
     {
-        private MotionEvent(MotionEventActions action, float x, float y)
+        private MotionEvent(MotionEventActions action)
         {
             Action = action;
-            X = x;
-            Y = y;
         }
 
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaKeyStates metaState)
         {
-            return new MotionEvent(action, x, y);
+            return new MotionEvent(action);
         }
 
         public MotionEventActions Action { get; }
-
-        public float X { get; }
-
-        public float Y { get; }
     }
 }

@@ -40,8 +40,6 @@ namespace Android.Views
 
         public int PaddingRight { get; private set; }
 
-        public int PaddingBottom { get; private set; }
-
         public int PaddingEnd => PaddingRight;
 
         public void SetWillNotDraw(bool willNotDraw)
@@ -59,7 +57,6 @@ namespace Android.Views
             PaddingLeft = left;
             PaddingTop = top;
             PaddingRight = right;
-            PaddingBottom = bottom;
         }
 
         public void Layout(int l, int t, int r, int b)
@@ -129,18 +126,6 @@ namespace Android.Views
             : base(context)
         {
             SetWillNotDraw(true);
-        }
-
-        public int ChildCount => m_Children.Count;
-
-        public View GetChildAt(int index)
-        {
-            return m_Children[index];
-        }
-
-        public void AddView(View child)
-        {
-            m_Children.Add(child);
         }
 
         public void AddView(View child, int index)

@@ -21,11 +21,8 @@ namespace Android.Widget
 
         public GravityFlags Gravity { get; set; } = GravityFlags.Left | GravityFlags.Top;
 
-        public int CurrentTextColor { get; private set; } = Color.Black.ToArgb();
-
         public void SetTextColor(Color color)
         {
-            CurrentTextColor = color.ToArgb();
         }
     }
 
@@ -40,11 +37,8 @@ namespace Android.Widget
 
         public InputTypes InputType { get; set; } = InputTypes.ClassText;
 
-        public bool SelectAllOnFocus { get; private set; }
-
         public void SetSelectAllOnFocus(bool selectAllOnFocus)
         {
-            SelectAllOnFocus = selectAllOnFocus;
         }
     }
 

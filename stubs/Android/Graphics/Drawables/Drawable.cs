@@ -1,6 +1,5 @@
 // Stand-in for Mono.Android's Android.Graphics.Drawables and .Shapes (Android platform): drawables as plain objects that
-// keep their bounds, colour filter, padding and shader factory; a shape drawn gets its shader for its size, and no
-// pixels.
+// keep their bounds and shader factory; a shape drawn gets its shader for its size, and no pixels.
 using Android.Graphics.Drawables.Shapes;
 
 namespace Android.Graphics.Drawables
@@ -8,10 +7,6 @@ namespace Android.Graphics.Drawables
     public class Drawable : Java.Lang.Object
     {
         public Rect Bounds { get; } = new Rect();
-
-        public Color? ColorFilter { get; private set; }
-
-        public PorterDuff.Mode ColorFilterMode { get; private set; }
 
         public void SetBounds(int left, int top, int right, int bottom)
         {
@@ -23,8 +18,6 @@ namespace Android.Graphics.Drawables
 
         public void SetColorFilter(Color color, PorterDuff.Mode mode)
         {
-            ColorFilter = color;
-            ColorFilterMode = mode;
         }
 
         public virtual void Draw(Canvas canvas)
@@ -36,26 +29,16 @@ namespace Android.Graphics.Drawables
     {
         public ColorDrawable(Color color)
         {
-            Color = color;
         }
-
-        public Color Color { get; set; }
     }
 
     public class ShapeDrawable : Drawable
     {
         public ShapeDrawable(Shape shape)
         {
-            Shape = shape;
         }
 
-        public Shape Shape { get; }
-
         public ShaderFactory Factory { get; private set; }
-
-        public Rect Padding { get; } = new Rect();
-
-        public Shader Shader { get; private set; }
 
         public void SetShaderFactory(ShaderFactory factory)
         {
@@ -65,15 +48,11 @@ namespace Android.Graphics.Drawables
         public override void Draw(Canvas canvas)
         {
             if (Factory != null)
-                Shader = Factory.Resize(Bounds.Right - Bounds.Left, Bounds.Bottom - Bounds.Top);
+                Factory.Resize(Bounds.Right - Bounds.Left, Bounds.Bottom - Bounds.Top);
         }
 
         public void SetPadding(int left, int top, int right, int bottom)
         {
-            Padding.Left = left;
-            Padding.Top = top;
-            Padding.Right = right;
-            Padding.Bottom = bottom;
         }
 
         public abstract class ShaderFactory : Java.Lang.Object
