@@ -57,28 +57,13 @@ namespace Acr.UserDialogs
 
     public enum MaskType
     {
-        Black,
-        Gradient,
-        Clear,
-        None
     }
 
     public class ProgressDialogConfig
     {
-        public string Title { get; set; }
-        public string CancelText { get; set; } = "Cancel";
-        public Action OnCancel { get; set; }
-        public bool IsDeterministic { get; set; }
-        public MaskType? MaskType { get; set; }
-        public bool AutoShow { get; set; } = true;
     }
 
-    public interface IProgressDialog : IDisposable
+    public interface IProgressDialog
     {
-        string Title { get; set; }
-        int PercentComplete { get; set; }
-        bool IsShowing { get; }
-        void Show();
-        void Hide();
     }
 }

@@ -8,8 +8,6 @@ namespace Acr.UserDialogs
 {
     internal sealed class PhoneUserDialogs : IUserDialogs
     {
-        private ProgressDialog m_Loading;
-
         public async Task AlertAsync(AlertConfig config)
         {
             await Show(config.Title, config.Message, new[] { config.OkText ?? "Ok" });
@@ -43,41 +41,25 @@ namespace Acr.UserDialogs
             });
         }
 
+        // Nothing is shown: no job of the app shows a progress dialog.
         public void HideLoading()
         {
-            m_Loading?.Hide();
         }
 
+        // No job of the app shows a progress dialog.
         public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
         {
-            m_Loading?.Hide();
-            m_Loading = new ProgressDialog(new ProgressDialogConfig
-            {
-                Title = title,
-                OnCancel = onCancel,
-                CancelText = cancelText ?? "Cancel",
-                AutoShow = show,
-                MaskType = maskType
-            });
-            return m_Loading;
+            throw new NotSupportedException("No job of the app shows a progress dialog.");
         }
 
         public IProgressDialog Progress(ProgressDialogConfig config)
         {
-            return new ProgressDialog(config);
+            throw new NotSupportedException("No job of the app shows a progress dialog.");
         }
 
         public IProgressDialog Progress(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
         {
-            return Progress(new ProgressDialogConfig
-            {
-                Title = title,
-                OnCancel = onCancel,
-                CancelText = cancelText ?? "Cancel",
-                AutoShow = show,
-                MaskType = maskType,
-                IsDeterministic = true
-            });
+            throw new NotSupportedException("No job of the app shows a progress dialog.");
         }
 
         public async Task<PromptResult> PromptAsync(PromptConfig config)

@@ -1,5 +1,5 @@
 // Stand-in for FFImageLoading's ImageService, Configuration and IMiniLogger (FFImageLoading library): the image
-// loader's set-up as the app's MainActivity makes it; the configuration is kept.
+// loader's set-up as the app's MainActivity makes it.
 using System;
 
 namespace FFImageLoading
@@ -8,11 +8,8 @@ namespace FFImageLoading
     {
         public static ImageService Instance { get; } = new ImageService();
 
-        public Config.Configuration Config { get; private set; } = new Config.Configuration();
-
         public void Initialize(Config.Configuration configuration)
         {
-            Config = configuration;
         }
     }
 }

@@ -59,7 +59,6 @@ namespace MineTra.Host
             Phone.Post = m_Loop.Post;
             Phone.Record = Record;
             Phone.ShowDialog = ShowDialog;
-            Phone.Changed = () => { };
             (Phone.Tag as NfcTag)?.Away(); // a tag at an earlier phone (an earlier Host in this process) is not at this one
             Phone.Tag = null;
             Phone.Peripherals.Clear();

@@ -28,8 +28,6 @@ namespace PCLStorage
 
     public interface IFolder
     {
-        string Name { get; }
-        string Path { get; }
         Task<IList<IFile>> GetFilesAsync();
         Task<ExistenceCheckResult> CheckExistsAsync(string name);
         Task<IFile> GetFileAsync(string name);
@@ -39,7 +37,6 @@ namespace PCLStorage
     public interface IFile
     {
         string Name { get; }
-        string Path { get; }
         Task DeleteAsync();
         Task<string> ReadAllTextAsync();
         Task WriteAllTextAsync(string contents);
@@ -64,8 +61,6 @@ namespace PCLStorage
             Directory.CreateDirectory(path);
             Path = path;
         }
-
-        public string Name => System.IO.Path.GetFileName(Path);
 
         public string Path { get; }
 

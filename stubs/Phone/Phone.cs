@@ -38,9 +38,6 @@ namespace MineTra.Stubs
         // A dialog for the screen; the Host shows it and completes it with the answer given there.
         public static Action<PhoneDialog> ShowDialog = dialog => { };
 
-        // Something on the screen changed.
-        public static Action Changed = () => { };
-
         // Runs callback on the main thread every interval while it returns true.
         public static void StartTimer(TimeSpan interval, Func<bool> callback)
         {
@@ -74,7 +71,6 @@ namespace MineTra.Stubs
         public bool IsPrompt;
         public string Text;
         public string Placeholder;
-        public bool IsProgress;
         public Action<string, string> Complete = (button, text) => { };
         public Action Dismissed = () => { };
     }

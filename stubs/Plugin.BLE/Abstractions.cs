@@ -16,20 +16,12 @@ namespace Plugin.BLE.Abstractions
         Connected
     }
 
-    public enum AdvertisementRecordType
-    {
-        ManufacturerSpecificData = 0xFF
-    }
-
     public class AdvertisementRecord
     {
-        public AdvertisementRecord(AdvertisementRecordType type, byte[] data)
+        public AdvertisementRecord(byte[] data)
         {
-            Type = type;
             Data = data;
         }
-
-        public AdvertisementRecordType Type { get; }
 
         public byte[] Data { get; }
     }
@@ -38,13 +30,7 @@ namespace Plugin.BLE.Abstractions
     {
         public ConnectParameters(bool autoConnect, bool forceBleTransport)
         {
-            AutoConnect = autoConnect;
-            ForceBleTransport = forceBleTransport;
         }
-
-        public bool AutoConnect { get; }
-
-        public bool ForceBleTransport { get; }
     }
 }
 
@@ -97,7 +83,6 @@ namespace Plugin.BLE.Abstractions.Contracts
         event EventHandler<CharacteristicUpdatedEventArgs> ValueUpdated;
         Task<bool> WriteAsync(byte[] data, CancellationToken cancellationToken = default);
         Task StartUpdatesAsync();
-        Task StopUpdatesAsync();
     }
 }
 
@@ -117,13 +102,10 @@ namespace Plugin.BLE.Abstractions.EventArgs
 
     public class DeviceErrorEventArgs : DeviceEventArgs
     {
-        public DeviceErrorEventArgs(IDevice device, string errorMessage)
+        public DeviceErrorEventArgs(IDevice device)
             : base(device)
         {
-            ErrorMessage = errorMessage;
         }
-
-        public string ErrorMessage { get; }
     }
 
     public class CharacteristicUpdatedEventArgs : System.EventArgs

@@ -14,32 +14,19 @@ using Plugin.BLE.Abstractions.Exceptions;
 
 namespace Plugin.BLE.Android
 {
-    // The radio. The Host switches it with IsOn (and IsAvailable).
+    // The radio, always on.
     public class BluetoothLE : IBluetoothLE
     {
         private readonly Adapter m_Adapter;
-        private bool m_IsOn = true;
 
         public BluetoothLE()
         {
             m_Adapter = new Adapter(this);
         }
 
-        public bool IsAvailable { get; set; } = true;
+        public bool IsAvailable { get; } = true;
 
-        public bool IsOn
-        {
-            get => m_IsOn;
-            set
-            {
-                if (m_IsOn == value)
-                    return;
-                m_IsOn = value;
-                if (!value)
-                    m_Adapter.StopScanningForDevicesAsync();
-                Phone.Post(() => StateChanged?.Invoke(this, new BluetoothStateChangedArgs()));
-            }
-        }
+        public bool IsOn { get; } = true;
 
         public IAdapter Adapter => m_Adapter;
 
@@ -57,7 +44,7 @@ namespace Plugin.BLE.Android
         }
 
         // How long a scan runs unless stopped, in milliseconds.
-        public int ScanTimeout { get; set; } = 10000;
+        private const int ScanTimeout = 10000;
 
         public event EventHandler<DeviceEventArgs> DeviceDiscovered;
         public event EventHandler<DeviceEventArgs> DeviceConnected;
@@ -146,7 +133,7 @@ namespace Plugin.BLE.Android
 
         internal void OnConnectionLost(Device device)
         {
-            Phone.Post(() => DeviceConnectionLost?.Invoke(this, new DeviceErrorEventArgs(device, "Connection lost.")));
+            Phone.Post(() => DeviceConnectionLost?.Invoke(this, new DeviceErrorEventArgs(device)));
         }
     }
 
@@ -164,7 +151,7 @@ namespace Plugin.BLE.Android
             Rssi = peripheral.Rssi;
             AdvertisementRecords = new List<AdvertisementRecord>();
             if (peripheral.AdvertisementRecord != null)
-                AdvertisementRecords.Add(new AdvertisementRecord(AdvertisementRecordType.ManufacturerSpecificData, peripheral.AdvertisementRecord));
+                AdvertisementRecords.Add(new AdvertisementRecord(peripheral.AdvertisementRecord));
         }
 
         internal IPeripheral Peripheral { get; }

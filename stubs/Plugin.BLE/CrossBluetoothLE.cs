@@ -1,6 +1,5 @@
 // Stand-in for Plugin.BLE's CrossBluetoothLE (Plugin.BLE library): the entry point to the phone's Bluetooth LE radio.
-// By default the simulated radio of Plugin.BLE.Android, which finds the peripherals of MineTra.Stubs.Phone; a Host
-// may set another before the app first reads it.
+// The simulated radio of Plugin.BLE.Android, which finds the peripherals of MineTra.Stubs.Phone.
 using Plugin.BLE.Abstractions.Contracts;
 
 namespace Plugin.BLE
@@ -12,7 +11,6 @@ namespace Plugin.BLE
         public static IBluetoothLE Current
         {
             get => m_Current ?? (m_Current = new Plugin.BLE.Android.BluetoothLE());
-            set => m_Current = value;
         }
     }
 }

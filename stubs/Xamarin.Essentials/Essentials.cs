@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials' Platform and DeviceDisplay (Xamarin.Essentials library): the activity given at start,
+// Stand-in for Xamarin.Essentials' Platform and DeviceDisplay (Xamarin.Essentials library): Platform's start-up call,
 // and whether the app keeps the screen on.
 using Android.App;
 using Android.OS;
@@ -7,11 +7,8 @@ namespace Xamarin.Essentials
 {
     public static class Platform
     {
-        public static Activity CurrentActivity { get; private set; }
-
         public static void Init(Activity activity, Bundle bundle)
         {
-            CurrentActivity = activity;
         }
     }
 

@@ -20,14 +20,11 @@ namespace Xamarin.Forms
     public static class Forms
     {
         private static readonly Dictionary<Type, Type> m_Renderers = new Dictionary<Type, Type>();
-
-        public static bool IsInitialized { get; private set; }
-
-        public static AndroidTitleBarVisibility TitleBarVisibility { get; private set; }
+        private static bool m_IsInitialized;
 
         public static void Init(Context activity, Bundle bundle)
         {
-            if (IsInitialized)
+            if (m_IsInitialized)
                 return;
 
             Device.PlatformServices = new PhonePlatformServices();
@@ -41,12 +38,11 @@ namespace Xamarin.Forms
                     m_Renderers[export.ElementType] = export.RendererType;
             }
 
-            IsInitialized = true;
+            m_IsInitialized = true;
         }
 
         public static void SetTitleBarVisibility(AndroidTitleBarVisibility visibility)
         {
-            TitleBarVisibility = visibility;
         }
 
         // The renderer registered for an element type or, as in Xamarin.Forms, for its nearest base type; null if none.

@@ -15,8 +15,6 @@ namespace Xamarin.Forms.Platform.Android
 {
     public interface IVisualElementRenderer
     {
-        VisualElement Element { get; }
-
         AView View { get; }
 
         void SetElement(VisualElement element);
@@ -25,13 +23,10 @@ namespace Xamarin.Forms.Platform.Android
     public class ElementChangedEventArgs<TElement> : EventArgs
         where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        public ElementChangedEventArgs(TElement newElement)
         {
-            OldElement = oldElement;
             NewElement = newElement;
         }
-
-        public TElement OldElement { get; }
 
         public TElement NewElement { get; }
     }
@@ -45,8 +40,6 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         public TElement Element { get; private set; }
-
-        VisualElement IVisualElementRenderer.Element => Element;
 
         public AView View => this;
 
@@ -65,7 +58,7 @@ namespace Xamarin.Forms.Platform.Android
             if (element != null)
                 element.PropertyChanged += OnElementPropertyChanged;
 
-            OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, element));
+            OnElementChanged(new ElementChangedEventArgs<TElement>(element));
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)

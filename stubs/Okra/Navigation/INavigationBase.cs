@@ -9,10 +9,6 @@ namespace Okra.Navigation
     {
         INavigationStack NavigationStack { get; }
 
-        void NavigateTo(string pageName);
-
-        void NavigateTo(string pageName, object arguments);
-
         void NavigateTo(Type viewModelType);
 
         void NavigateTo(Type viewModelType, object arguments);

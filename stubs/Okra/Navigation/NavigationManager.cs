@@ -28,11 +28,9 @@ namespace Okra.Navigation
 
         public INavigationBase GetCurrent() => this;
 
-        public void NavigateTo(string pageName) => NavigateTo(pageName, null);
-
-        public void NavigateTo(string pageName, object arguments)
+        public void NavigateTo(string pageName)
         {
-            MainThread.Run(() => Navigate(pageName, arguments, false));
+            MainThread.Run(() => Navigate(pageName, null, false));
         }
 
         public void NavigateTo(Type viewModelType) => NavigateTo(viewModelType, null, false);
@@ -121,13 +119,13 @@ namespace Okra.Navigation
         private void Leave(NavigationEntry entry, PageNavigationMode mode)
         {
             entry.Target?.NavigatingFrom(mode);
-            m_Stack.RaiseNavigatingFrom(new PageNavigationEventArgs(entry.Info, mode));
+            m_Stack.RaiseNavigatingFrom(new PageNavigationEventArgs());
         }
 
         private void Arrive(NavigationEntry entry, PageNavigationMode mode)
         {
             entry.Target?.NavigatedTo(mode);
-            m_Stack.RaiseNavigatedTo(new PageNavigationEventArgs(entry.Info, mode));
+            m_Stack.RaiseNavigatedTo(new PageNavigationEventArgs());
         }
 
         private void Enqueue(Func<Task> operation)

@@ -31,14 +31,5 @@ namespace Okra.Navigation
 
     public class PageNavigationEventArgs : EventArgs
     {
-        public PageNavigationEventArgs(PageInfo page, PageNavigationMode navigationMode)
-        {
-            Page = page;
-            NavigationMode = navigationMode;
-        }
-
-        public PageInfo Page { get; }
-
-        public PageNavigationMode NavigationMode { get; }
     }
 }
