@@ -281,8 +281,6 @@ namespace MineTra.Host
 
         private void ShowDialog(PhoneDialog dialog)
         {
-            var dismissed = dialog.Dismissed;
-            dialog.Dismissed = () => { m_Dialogs.Remove(dialog); dismissed(); };
             m_Dialogs.Add(dialog);
         }
 

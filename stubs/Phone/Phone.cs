@@ -72,7 +72,6 @@ namespace MineTra.Stubs
         public string Text;
         public string Placeholder;
         public Action<string, string> Complete = (button, text) => { };
-        public Action Dismissed = () => { };
     }
 
     // The device behind an NFC tag (NfcA): its UID and the frames it answers. Transceive throws IOException

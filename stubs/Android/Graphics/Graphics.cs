@@ -1,6 +1,6 @@
 // Stand-in for Mono.Android's Android.Graphics drawing types (Android platform): Canvas, Paint, Path, Rect, PointF,
-// Shader, LinearGradient, PorterDuff and Typeface as plain objects that keep what is set on them; a canvas has the size
-// of the view that draws on it, and nothing is drawn.
+// Shader, LinearGradient, PorterDuff and Typeface as plain objects; a canvas has the size of the view that draws on it,
+// and nothing is drawn.
 using System.IO;
 using Android.Content.Res;
 using MineTra.Stubs;

@@ -1,6 +1,7 @@
-// Stand-in for Mono.Android's Android.Views.View and ViewGroup (Android platform): plain views that keep what is set on
-// them and their bounds; Draw runs OnDraw unless the view will not draw (a view group's default), no pixels. A touch given to DispatchTouchEvent goes, as on Android, through a group's
-// OnInterceptTouchEvent, then to its children from the top, then to the view's Touch handlers and OnTouchEvent.
+// Stand-in for Mono.Android's Android.Views.View and ViewGroup (Android platform): plain views that keep their bounds;
+// Draw runs OnDraw unless the view will not draw (a view group's default), no pixels. A touch given to
+// DispatchTouchEvent goes, as on Android, through a group's OnInterceptTouchEvent, then to its children from the top,
+// then to the view's Touch handlers and OnTouchEvent.
 using System;
 using System.Collections.Generic;
 using Android.Content;

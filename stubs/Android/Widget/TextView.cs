@@ -1,5 +1,4 @@
-// Stand-in for Mono.Android's Android.Widget TextView, EditText and RelativeLayout (Android platform): plain views that
-// keep what is set on them.
+// Stand-in for Mono.Android's Android.Widget TextView, EditText and RelativeLayout (Android platform): plain views.
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
