@@ -163,8 +163,7 @@ namespace MineTra.Host
                 yield break;
             if (element is VisualElement shown)
                 yield return shown;
-            IEnumerable<Element> children = element is ListView list ? m_ShownCells.Where(cell => cell.Parent == list)
-                : element is ViewCell viewCell ? new Element[] { viewCell.View } : ((IElementController)element).LogicalChildren.ToArray();
+            var children = element is ListView list ? m_ShownCells.Where(cell => cell.Parent == list) : Children(element);
             foreach (var child in children)
                 foreach (var inner in Shown(child))
                     yield return inner;
@@ -211,8 +210,7 @@ namespace MineTra.Host
                 own = Marked(ownLabel.TextColor, own);
             if (own.Length > 0)
                 yield return own;
-            var children = element is ViewCell viewCell ? new Element[] { viewCell.View } : ((IElementController)element).LogicalChildren.ToArray();
-            foreach (var child in children)
+            foreach (var child in Children(element))
                 foreach (var text in Texts(child))
                     yield return text;
         }
@@ -224,10 +222,15 @@ namespace MineTra.Host
                 yield break;
             if (element is ContentViewControl control && control.Command != null)
                 yield return control;
-            var children = element is ViewCell viewCell ? new Element[] { viewCell.View } : ((IElementController)element).LogicalChildren.ToArray();
-            foreach (var child in children)
+            foreach (var child in Children(element))
                 foreach (var inner in Commanded(child))
                     yield return inner;
+        }
+
+        // A cell's view, else the element's logical children.
+        private static IEnumerable<Element> Children(Element element)
+        {
+            return element is ViewCell viewCell ? new Element[] { viewCell.View } : ((IElementController)element).LogicalChildren.ToArray();
         }
 
         private static string Caption(View view)

@@ -5,12 +5,6 @@ namespace MineTra.Tests
     // The Bluetooth LE jobs, from the main menu, on transmitters that stubs/Host puts in range.
     public class BluetoothJobTests
     {
-        // Types text into the first entry below the line that holds label.
-        private static void TypeBelow(PhoneSession phone, string label, string text)
-        {
-            phone.Do("type " + phone.Number("entry:", label) + " " + text);
-        }
-
         private static void TapSend(PhoneSession phone)
         {
             phone.Tap("icon Send");
@@ -72,7 +66,7 @@ namespace MineTra.Tests
         {
             var phone = PhoneSession.Start();
             phone.Tap("menu: Settings");
-            TypeBelow(phone, "User sign", "JD");
+            phone.TypeInto("User sign", "JD");
             phone.Do("back");
             phone.WaitFor("New Configuration");
             phone.Do("ble TT33 A12340");
@@ -84,9 +78,9 @@ namespace MineTra.Tests
             phone.Do("toggle " + phone.Number("switch:"));
             phone.Do("back");
             phone.Tap("Tag / User sign");
-            TypeBelow(phone, "Transmitter tag", "TAG1");
-            TypeBelow(phone, "Message", "Hello world");
-            TypeBelow(phone, "Descriptor", "Desc1");
+            phone.TypeInto("Transmitter tag", "TAG1");
+            phone.TypeInto("Message", "Hello world");
+            phone.TypeInto("Descriptor", "Desc1");
             phone.Do("back");
             TapSend(phone);
             phone.Tap("row: A1234.0");

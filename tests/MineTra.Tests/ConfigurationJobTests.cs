@@ -40,15 +40,15 @@ namespace MineTra.Tests
         {
             var phone = PhoneSession.Start();
             phone.Tap("menu: Settings");
-            TypeInto(phone, "User sign", "JD");
+            phone.TypeInto("User sign", "JD");
             phone.Do("back");
             NewConfiguration(phone, "TT 33");
 
             phone.Tap("Tag / User sign");
             Assert.Matches(@"\] User sign\n\[\d+\] JD\n", phone.WaitFor("Transmitter tag"));
-            TypeInto(phone, "Transmitter tag", "PUMP7");
-            TypeInto(phone, "Message", "Feed line");
-            TypeInto(phone, "Descriptor", "North");
+            phone.TypeInto("Transmitter tag", "PUMP7");
+            phone.TypeInto("Message", "Feed line");
+            phone.TypeInto("Descriptor", "North");
             phone.Do("back");
             phone.WaitFor("Tag / User sign PUMP7 / JD");
 
@@ -63,8 +63,8 @@ namespace MineTra.Tests
         {
             var phone = ChooseSensor("row: Pt X");
             phone.WaitFor("Pt X resistance");
-            TypeInto(phone, "Pt X resistance", "500");
-            TypeInto(phone, "Wire resistance", "2.5");
+            phone.TypeInto("Pt X resistance", "500");
+            phone.TypeInto("Wire resistance", "2.5");
             phone.Do("back");
             phone.WaitFor("Sensor type Pt X (a=0.003850), 2 wires");
 
@@ -81,7 +81,7 @@ namespace MineTra.Tests
             phone.WaitFor("picker: Internal");
             Pick(phone, "Cold junction temperature types", 2);
             phone.WaitFor("Fixed cold junction temperature");
-            TypeInto(phone, "Fixed cold junction temperature", "25");
+            phone.TypeInto("Fixed cold junction temperature", "25");
             phone.Do("back");
             phone.WaitFor("Sensor type T/C type K");
 
@@ -100,8 +100,8 @@ namespace MineTra.Tests
         {
             var phone = ChooseSensor("row: Callendar Van Dusen");
             phone.WaitFor("Callendar Van Dusen R0");
-            TypeInto(phone, "Callendar Van Dusen R0", "200");
-            TypeInto(phone, "Callendar Van Dusen A", "3.9");
+            phone.TypeInto("Callendar Van Dusen R0", "200");
+            phone.TypeInto("Callendar Van Dusen A", "3.9");
             phone.Do("back");
             phone.WaitFor("Sensor type Callendar Van Dusen");
 
@@ -125,8 +125,8 @@ namespace MineTra.Tests
             NewConfiguration(phone, "TT 33");
             phone.Tap("Range");
             phone.WaitFor("Lower range");
-            TypeInto(phone, "Lower range", "-50");
-            TypeInto(phone, "Upper range", "150");
+            phone.TypeInto("Lower range", "-50");
+            phone.TypeInto("Upper range", "150");
             phone.Do("back");
             phone.WaitFor("Range -50 - 150 °C");
         }
@@ -172,8 +172,8 @@ namespace MineTra.Tests
             phone.Tap("Error correction");
             phone.WaitFor("Enable error correction");
             phone.Do("toggle " + phone.Number("switch:"));
-            TypeInto(phone, "Error correction lower value", "0.5");
-            TypeInto(phone, "Error correction upper value", "-0.3");
+            phone.TypeInto("Error correction lower value", "0.5");
+            phone.TypeInto("Error correction upper value", "-0.3");
             phone.WaitFor("0.5 / -0.3 °C");
             phone.Do("back");
             phone.WaitFor("Error correction ON");
@@ -186,8 +186,8 @@ namespace MineTra.Tests
             NewConfiguration(phone, "TT 53");
             phone.Tap("HART");
             phone.WaitFor("Polling Address");
-            TypeInto(phone, "Long Tag", "Boiler");
-            TypeInto(phone, "Final Assembly Number", "42");
+            phone.TypeInto("Long Tag", "Boiler");
+            phone.TypeInto("Final Assembly Number", "42");
             Pick(phone, "Polling Address", 7);
             phone.Do("back");
             phone.WaitFor("HART Boiler, polling address 7");
@@ -410,7 +410,7 @@ namespace MineTra.Tests
         {
             var phone = PhoneSession.Start();
             phone.Tap("menu: Settings");
-            TypeInto(phone, "User sign", "JD-01");
+            phone.TypeInto("User sign", "JD-01");
 
             var again = phone.Restart();
             again.Tap("menu: Settings");
@@ -455,7 +455,7 @@ namespace MineTra.Tests
             var phone = PhoneSession.Start();
             NewConfiguration(phone, type);
             phone.Tap(section);
-            TypeInto(phone, label, value);
+            phone.TypeInto(label, value);
             var page = phone.WaitFor(label + " (!)");
             Assert.Equal("entry: " + value + " (!)", EntryAfter(page, label));
 
@@ -471,8 +471,8 @@ namespace MineTra.Tests
         {
             var phone = ChooseSensor("row: Pt X");
             phone.WaitFor("Pt X resistance");
-            TypeInto(phone, "Pt X resistance", "5");
-            TypeInto(phone, "Wire resistance", "30");
+            phone.TypeInto("Pt X resistance", "5");
+            phone.TypeInto("Wire resistance", "30");
             var page = phone.WaitFor("Wire resistance (!)");
             Assert.Equal("entry: 5 (!)", EntryAfter(page, "Pt X resistance"));
             phone.Do("back");
@@ -487,7 +487,7 @@ namespace MineTra.Tests
             phone.Tap("Error correction");
             phone.WaitFor("Enable error correction");
             phone.Do("toggle " + phone.Number("switch:"));
-            TypeInto(phone, "Error correction lower value", "9");
+            phone.TypeInto("Error correction lower value", "9");
             Assert.Equal("entry: 9 (!)", EntryAfter(phone.WaitFor("Error correction lower value (!)"), "Error correction lower value"));
             phone.Do("back");
             phone.WaitFor("Error correction (!)");
@@ -504,12 +504,12 @@ namespace MineTra.Tests
         {
             var phone = PhoneSession.Start();
             phone.Tap("menu: Settings");
-            TypeInto(phone, "User sign", "JD");
-            TypeInto(phone, "User sign", "ABCDEFGHI");
+            phone.TypeInto("User sign", "JD");
+            phone.TypeInto("User sign", "ABCDEFGHI");
             Assert.Equal("entry: JD", EntryAfter(phone.Screen, "User sign"));
-            TypeInto(phone, "User sign", "Jürgen");
+            phone.TypeInto("User sign", "Jürgen");
             Assert.Equal("entry: JD", EntryAfter(phone.Screen, "User sign"));
-            TypeInto(phone, "User sign", "ABCDEFGH");
+            phone.TypeInto("User sign", "ABCDEFGH");
             Assert.Equal("entry: ABCDEFGH", EntryAfter(phone.Screen, "User sign"));
         }
 
@@ -598,7 +598,7 @@ namespace MineTra.Tests
         private static void SetTag(PhoneSession phone, string tag)
         {
             phone.Tap("Tag / User sign");
-            TypeInto(phone, "Transmitter tag", tag);
+            phone.TypeInto("Transmitter tag", tag);
             phone.Do("back");
             phone.WaitFor("Tag / User sign " + tag);
         }
@@ -614,12 +614,6 @@ namespace MineTra.Tests
             phone.WaitForGone("-- dialog:");
             phone.Do("back");
             phone.WaitFor("New Configuration");
-        }
-
-        // Types into the first entry after the line that holds label.
-        private static void TypeInto(PhoneSession phone, string label, string text)
-        {
-            phone.Do("type " + phone.Number("entry:", label) + " " + text);
         }
 
         private static void Pick(PhoneSession phone, string label, int index)

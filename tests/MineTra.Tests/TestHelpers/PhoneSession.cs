@@ -74,6 +74,12 @@ namespace MineTra.Tests
             Do("type " + Number(label) + " " + text);
         }
 
+        // Types into the first entry after the line that holds label.
+        public void TypeInto(string label, string text)
+        {
+            Do("type " + Number("entry:", label) + " " + text);
+        }
+
         // The number of the first element whose line holds text (after the element that holds after, if given).
         public int Number(string text, string after = null)
         {
