@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using MineTra.Services;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -429,10 +430,11 @@ namespace MineTra.Tests
             phone.Tap("Imprint");
             WaitForRecord(phone, "open https://www.vendor.example/imprint-app/");
             var records = phone.Host.Records;
+            var app = new AppInfoService();
             Assert.Contains("open http://www.vendor.example/", records);
-            Assert.Contains(records, record => record.StartsWith("E-mail to support@vendor.example: \"OPTITEMP Connect contact\""));
+            Assert.Contains(records, record => record.StartsWith("E-mail to support@vendor.example: \"" + app.AppName + " contact\""));
             Assert.Contains("start android.intent.action.DIAL tel:+00 00 000 000", records);
-            Assert.Contains("open https://www.vendor.example/optitemp-connect-privacy-policy/", records);
+            Assert.Contains("open " + app.PrivacyPolicyUrl, records);
         }
 
         [Fact]

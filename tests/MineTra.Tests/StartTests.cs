@@ -1,3 +1,4 @@
+using MineTra.Services;
 using Xunit;
 
 namespace MineTra.Tests
@@ -56,7 +57,7 @@ namespace MineTra.Tests
             phone.WaitFor("== Settings ==");
             phone.Tap("About");
             var about = phone.WaitFor("1.0");
-            Assert.Contains("OPTITEMP Connect", about);
+            Assert.Contains(new AppInfoService().AppName, about);
             phone.Tap("Licenses");
             phone.WaitFor("Newtonsoft.Json");
             phone.Tap("Newtonsoft.Json");
@@ -64,7 +65,7 @@ namespace MineTra.Tests
             phone.Do("back");
             phone.WaitFor("Xamarin.Forms");
             phone.Do("back");
-            phone.WaitFor("OPTITEMP Connect");
+            phone.WaitFor(new AppInfoService().AppName);
             phone.Do("back");
             phone.WaitFor("== Settings ==");
             phone.Do("back");

@@ -55,7 +55,18 @@ namespace MineTra.Tests
             return new PhoneSession(DataFolder, file);
         }
 
-        public string Screen => Host.Screen;
+        // The screen; a failure that the phone printed (a line starting with "! ") fails the test.
+        public string Screen
+        {
+            get
+            {
+                var screen = Host.Screen;
+                var failure = Output.Split('\n').FirstOrDefault(line => line.StartsWith("! "));
+                if (failure != null)
+                    throw new Xunit.Sdk.XunitException("The phone failed: " + failure.TrimEnd() + "\nScreen:\n" + screen);
+                return screen;
+            }
+        }
 
         public void Do(string command)
         {
