@@ -52,12 +52,13 @@ namespace MineTra.Tests
         [Fact]
         public void SettingsAboutAndLicencesOpenAndBackReturns()
         {
+            var appName = new AppInfoService().AppName;
             var phone = PhoneSession.Start();
             phone.Tap("menu: Settings");
             phone.WaitFor("== Settings ==");
             phone.Tap("About");
             var about = phone.WaitFor("1.0");
-            Assert.Contains(new AppInfoService().AppName, about);
+            Assert.Contains(appName, about);
             phone.Tap("Licenses");
             phone.WaitFor("Newtonsoft.Json");
             phone.Tap("Newtonsoft.Json");
@@ -65,7 +66,7 @@ namespace MineTra.Tests
             phone.Do("back");
             phone.WaitFor("Xamarin.Forms");
             phone.Do("back");
-            phone.WaitFor(new AppInfoService().AppName);
+            phone.WaitFor(appName);
             phone.Do("back");
             phone.WaitFor("== Settings ==");
             phone.Do("back");
