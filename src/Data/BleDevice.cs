@@ -80,8 +80,10 @@ namespace MineTra.Data
 			if (m_DeviceService == null)
 				m_DeviceService = await m_Device.GetServiceAsync(BluetoothConnectionServiceBase.GattServiceId);
 			
-			// Handlers are added on every successful connect but removed only in Disconnect.
-			// Connecting twice without disconnecting attaches them twice.
+			// Handlers are removed first, so connecting twice without disconnecting attaches them once.
+			CrossBluetoothLE.Current.Adapter.DeviceConnected -= OnDeviceConnected;
+			CrossBluetoothLE.Current.Adapter.DeviceDisconnected -= OnDeviceDisconnected;
+			CrossBluetoothLE.Current.Adapter.DeviceConnectionLost -= OnDeviceConnectionLost;
 			CrossBluetoothLE.Current.Adapter.DeviceConnected += OnDeviceConnected;
 			CrossBluetoothLE.Current.Adapter.DeviceDisconnected += OnDeviceDisconnected;
 			CrossBluetoothLE.Current.Adapter.DeviceConnectionLost += OnDeviceConnectionLost;
@@ -192,10 +194,10 @@ namespace MineTra.Data
             if (data != null && data.Length >= 8)
             {
                 // Bytes 4 to 7 hold a big-endian serial number, and byte 3 holds a prefix
-                // character. A period goes after the fourth digit, so a serial with fewer than 4
-                // digits makes Insert throw.
+                // character. A period goes after the fourth digit; a shorter serial is padded
+                // with leading zeros to 4 digits.
                 UInt32 serial = (UInt32)((data[4] << 24) | (data[5] << 16) | (data[6] << 8) | data[7]);
-                return $"{Convert.ToChar(data[3])}{serial.ToString().Insert(4, ".")}";
+                return $"{Convert.ToChar(data[3])}{serial.ToString().PadLeft(4, '0').Insert(4, ".")}";
             }
             
             return $"{device.Name} ({Minetra.Util.Shared.StringUtils.TruncateWithDots(device.GetAddress(), 20)})";

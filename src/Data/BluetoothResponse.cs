@@ -27,14 +27,11 @@ namespace MineTra.Data
 			IsChecksumValid = false;
 		}
 
-		/// <summary>
-		/// IsChecksumValid is always set to true here, whatever the isChecksumValid argument says.
-		/// </summary>
 		public BluetoothResponse(string command, string data, bool isChecksumValid)
 		{
 			Command = command;
 			Data = data;
-			IsChecksumValid = true;
+			IsChecksumValid = isChecksumValid;
 		}
 
 		#endregion

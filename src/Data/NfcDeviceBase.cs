@@ -57,7 +57,7 @@ namespace MineTra.Data
 
             // Each transfer error is swallowed, because the tag may not answer the select packets.
             // Success is judged only by reading the active sector back. After 25 failed tries the
-            // method still records the sector and returns true.
+            // sector is not recorded and the method throws, because callers go on in the sector.
             for (int i = 0; i < 25; i++)
 	        {
                 try
@@ -71,9 +71,13 @@ namespace MineTra.Data
 	            }
                 catch { }
 
-                if (await ActiveSector() == sector)
+                selectSector = await ActiveSector() == sector;
+                if (selectSector)
                     break;
             }
+
+            if (!selectSector)
+                throw new Java.IO.IOException("Sector not selected");
 
 	        m_CurrentSector = sector;
 

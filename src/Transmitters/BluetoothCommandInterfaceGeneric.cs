@@ -92,7 +92,7 @@ namespace MineTra.Transmitters
 
             // From field 8, variables come in groups of three: id, one field, then the value two
             // places on.
-            for (int i = 8; i < values.Length; i += 3)
+            for (int i = 8; i + 2 < values.Length; i += 3)
             {
                 // The loop current is in thousandths, so a raw 4000 gives 4.0.
                 if ((byte)HexConverter.Convert(values[i], 1.0) == DynamicVariableLoopCurrent)

@@ -129,7 +129,7 @@ namespace MineTra.Transmitters
                     var match = Regex.Match(frame, CommandInterface.CommandResponseRegex);
                     if (match.Success && CommandInterface.IsResponseCommand(command, match.Groups["Command"].Value))
                     {
-                        // The checksum algorithm is not known here; BluetoothResponse takes every frame as valid.
+                        // The checksum algorithm is not known here, so every frame is passed as valid.
                         return new BluetoothResponse(match.Groups["Command"].Value, match.Groups["Data"].Value, true)
                         {
                             ResponseCode = match.Groups["ResponseCode"].Value,

@@ -324,7 +324,7 @@ namespace MineTra.Transmitters
 			// treated as a failure like any non-success code.
 			if (response == null || response.CommandId != commandId || response.ResponseCode != ResponseCode.Success)
 			{
-				throw new NfcException(response);
+				throw new NfcException(response ?? new NfcResponse(ResponseCode.InvalidFormat, commandId, null));
 			}
 
 			return response;
@@ -354,7 +354,7 @@ namespace MineTra.Transmitters
 			{
 				return null;
 			}
-			return Encoding.ASCII.GetString(rawData, 1, 6);
+			return Encoding.ASCII.GetString(rawData, 1, 6).TrimEnd('\0');
 		}
 
 		/// <summary>

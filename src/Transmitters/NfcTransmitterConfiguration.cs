@@ -228,7 +228,8 @@ namespace MineTra.Transmitters
                 var newCommand = header.Command;
                 var newCommandArgs = header.CommandArgument;
 
-                if ((Command == newCommand) && (CommandArgument.SequenceEqual(newCommandArgs)))
+                // A header without an argument is written as zeros.
+                if ((Command == newCommand) && ((CommandArgument ?? new byte[CommandArgumentLength]).SequenceEqual(newCommandArgs)))
                     return true;
 
                 return false;
@@ -312,8 +313,8 @@ namespace MineTra.Transmitters
             internal void SetWriteCommand(string password, string newPassword)
             {
                 // Length is checked in characters before ASCII encoding, which gives one byte per
-                // character. Only the current password is checked here.
-                if (password.Length > PasswordLength)
+                // character.
+                if (password.Length > PasswordLength || (newPassword != null && newPassword.Length > PasswordLength))
                 {
                     throw new InvalidOperationException("Passwords can only be 8 characters");
                 }
@@ -878,7 +879,10 @@ namespace MineTra.Transmitters
                 // that follows stays aligned.
                 var padding = reader.ReadBytes(35);
 
-                reader.EndCrcSection();
+                if (!reader.EndCrcSection())
+                {
+                    throw new InvalidOperationException("Factory CRC incorrect");
+                }
             }
 
 

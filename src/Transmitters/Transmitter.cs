@@ -341,8 +341,8 @@ namespace MineTra.Transmitters
                 // FilterLevel as they were.
                 if (matchingSensorType != null) {
                     FilterLevels = matchingSensorType.FilterLevels;
-                    // Throws if the new table is shorter than the old index.
-                    FilterLevel = FilterLevels[filterLevelIndex];
+                    // A position past the end of a shorter table takes its last level.
+                    FilterLevel = FilterLevels[Math.Min(filterLevelIndex, FilterLevels.Length - 1)];
                 }
             }
         }

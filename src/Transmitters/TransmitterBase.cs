@@ -385,11 +385,10 @@ namespace MineTra.Transmitters
 			var transmitterConfiguration = configuration as NfcTransmitterConfiguration;
 
 			// The header is checked first, so a tag from another manufacturer is rejected before
-			// any property changes. The factory check runs last, so an incompatible product throws
-			// only after the user fields have been overwritten.
+			// any property changes, and the factory check before the user fields are read.
 			ReadNfcConfigurationHeader(transmitterConfiguration);
-			ReadNfcConfigurationUser(transmitterConfiguration);
 			ReadNfcConfigurationFactory(transmitterConfiguration);
+			ReadNfcConfigurationUser(transmitterConfiguration);
 
 			// 273.15 K, which is 0 °C, is shown when the device gives no temperature.
 			AmbientTemperatureCurrent = transmitterConfiguration.Temperature ?? 273.15;
@@ -489,7 +488,7 @@ namespace MineTra.Transmitters
 			ErrorCorrectionMeasuredLower = configuration.User.ErrorCorrectionMeasuredLower;
 			ErrorCorrectionMeasuredUpper = configuration.User.ErrorCorrectionMeasuredUpper;
 
-			PtXResistance = configuration.User.PtXResistance / 1000u;
+			PtXResistance = configuration.User.PtXResistance / 1000.0;
 
 			HartFinalAssemblyNumber = configuration.User.HartFinalAssemblyNumber;
 			HartLongTag = configuration.User.HartLongTag;
@@ -499,8 +498,8 @@ namespace MineTra.Transmitters
 
 		private void ReadNfcConfigurationFactory(NfcTransmitterConfiguration configuration)
 		{
-			// Throws when the product id is not compatible. The header and user fields have
-			// already been applied by then.
+			// Throws when the product id is not compatible. The header fields have already been
+			// applied by then.
 			if (!Metadata.IsCompatibleProductId(configuration.Factory.ProductId))
 				throw new InvalidOperationException("Incompatible Product!");
 

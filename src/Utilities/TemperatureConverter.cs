@@ -59,7 +59,7 @@ namespace MineTra.Utilities
                 else if (newUnit == TemperatureUnit.Celcius)
                     newValue = ((value - 32) * 5.0) / 9.0;
                 else if (newUnit == TemperatureUnit.Rankine)
-                    newValue = value + 491.67;
+                    newValue = value + 459.67;
             }
             else if (currentUnit == TemperatureUnit.Rankine)
             {
@@ -69,7 +69,7 @@ namespace MineTra.Utilities
                 else if (newUnit == TemperatureUnit.Celcius)
                     newValue = ((value - 491.67) * 5.0) / 9.0;
                 else if (newUnit == TemperatureUnit.Fahrenheit)
-                    newValue = value - 491.67;
+                    newValue = value - 459.67;
             }
             else
             {

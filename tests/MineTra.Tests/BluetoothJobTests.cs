@@ -27,11 +27,11 @@ namespace MineTra.Tests
             phone.Do("back");
             phone.WaitFor("New Configuration");
 
-            phone.Do("ble TT53 A55555");
+            phone.Do("ble TT53 A555");
             phone.Tap("Read Configuration");
-            Assert.DoesNotContain("A5555.5", phone.WaitFor("row: A1234.0"));
+            Assert.DoesNotContain("A0555.", phone.WaitFor("row: A1234.0"));
             phone.Tap("Bluetooth Scan");
-            Assert.Contains("row: A1234.0", phone.WaitFor("row: A5555.5"));
+            Assert.Contains("row: A1234.0", phone.WaitFor("row: A0555."));
         }
 
         [Fact]

@@ -1,4 +1,7 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
+using MineTra.Droid.Nfc;
 using MineTra.Host.Devices;
 using Xunit;
 
@@ -42,6 +45,14 @@ namespace MineTra.Tests
             Assert.Matches(@"\d / 0\n", information);
             Assert.Contains(temperature, information);
             Assert.Contains(voltage, information);
+        }
+
+        [Fact]
+        public async Task WaitForATagWithACancelledTokenIsCancelled()
+        {
+            Start();
+
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => NfcService.Instance.OpenAsync(new CancellationToken(true)));
         }
 
         [Fact]

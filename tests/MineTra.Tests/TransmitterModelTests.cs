@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using MineTra.Services;
 using MineTra.Transmitters;
 using MineTra.Utilities;
 using Xunit;
@@ -136,6 +137,17 @@ namespace MineTra.Tests
         }
 
         [Fact]
+        public void NfcResetRequestEqualsItsReadBackAndALongNewPasswordIsRefused()
+        {
+            var written = ConfiguredTransmitter().GetNfcConfigurationForWrite();
+            written.UpdateFromTransmitter(new NfcTransmitterConfiguration(DeviceImage("TT33-1", "SN-4711")));
+            written.SetResetToDefaultCommand();
+
+            Assert.True(written.TransmitterDataEquals(written.ToArray(false)));
+            Assert.Throws<InvalidOperationException>(() => written.SetWriteCommand("", "123456789"));
+        }
+
+        [Fact]
         public void NfcConfigurationOfAnotherProductIsRefused()
         {
             var data = WrittenImage(ConfiguredTransmitter(), "TT53-1");
@@ -164,6 +176,29 @@ namespace MineTra.Tests
         }
 
         [Fact]
+        public void BluetoothLogWithAnIncompleteLastGroupLeavesTheCurrentAtZero()
+        {
+            var monitoringData = new MonitoringData();
+            var fields = new[] { "0", "0", "0", "0", "41C80000", "0", "0", "0", "01", "0", "0", "00" };
+
+            new BluetoothCommandInterfaceGeneric("MTRA01").GetMonitoringDataFromLog(monitoringData, "2.0", string.Join(BluetoothCommandInterface.Rx, fields));
+
+            Assert.Equal(25, monitoringData.Data);
+            Assert.Equal(0, monitoringData.Current);
+        }
+
+        [Fact]
+        public void SensorTypeWithAShorterFilterTableTakesItsLastFilterLevel()
+        {
+            var transmitter = new Transmitter130RTD();
+            transmitter.FilterLevel = transmitter.FilterLevels.Last();
+
+            transmitter.SensorType = 14;
+
+            Assert.Equal(transmitter.FilterLevels.Last(), transmitter.FilterLevel);
+        }
+
+        [Fact]
         public void RangeConvertsBetweenKelvinAndTheChosenUnit()
         {
             var sensorType = new Transmitter330().SensorTypes.First(type => type.UnitDisplayName(TemperatureUnit.Celcius) == "°C");
@@ -171,6 +206,8 @@ namespace MineTra.Tests
             Assert.Equal(212, sensorType.ConvertToUnit(373.15, TemperatureUnit.Fahrenheit), 6);
             Assert.Equal(373.15, sensorType.ConvertFromUnit(100, TemperatureUnit.Celcius), 6);
             Assert.Equal(18, TemperatureConverter.ConvertDifference(10, TemperatureUnit.Kelvin, TemperatureUnit.Fahrenheit), 6);
+            Assert.Equal(671.67, TemperatureConverter.ConvertValue(212, TemperatureUnit.Fahrenheit, TemperatureUnit.Rankine), 6);
+            Assert.Equal(212, TemperatureConverter.ConvertValue(671.67, TemperatureUnit.Rankine, TemperatureUnit.Fahrenheit), 6);
             Assert.True(sensorType.IsRangeLowerValid(sensorType.LowerLimit, sensorType.LowerLimit + sensorType.MinSpan));
             Assert.False(sensorType.IsRangeUpperValid(sensorType.LowerLimit, sensorType.LowerLimit + sensorType.MinSpan / 2));
         }

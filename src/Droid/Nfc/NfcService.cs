@@ -190,7 +190,7 @@ namespace MineTra.Droid.Nfc
 
       m_CancellationToken = cancellationToken;
       m_NfcDeviceTaskCompletionSource?.TrySetCanceled();
-      m_NfcDeviceTaskCompletionSource = new TaskCompletionSource<NfcDevice>();
+      var completionSource = m_NfcDeviceTaskCompletionSource = new TaskCompletionSource<NfcDevice>();
 
       if (cancellationToken != CancellationToken.None)
       {
@@ -206,7 +206,7 @@ namespace MineTra.Droid.Nfc
         });
       }
 
-      return await m_NfcDeviceTaskCompletionSource.Task;
+      return await completionSource.Task;
     }
 
     /// <summary>
