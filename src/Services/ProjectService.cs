@@ -105,7 +105,7 @@ namespace MineTra.Services
                     continue;
                 }
 
-                var metadata = await LoadMetadata(System.IO.Path.GetFileName(file.Name));
+                var metadata = await LoadMetadata(System.IO.Path.GetFileNameWithoutExtension(file.Name));
 
                 // Metadata that fails to parse or lacks required ids comes back null and is
                 // skipped rather than stopping the whole load.
@@ -128,13 +128,13 @@ namespace MineTra.Services
                 .FirstOrDefault();
 
             // A rename is a copy followed by a silent delete of the old name; if the copy is
-            // cancelled or fails, the old files stay and the result is still true.
+            // cancelled or fails, the old files stay and the result is false.
             if(await CopyProject(project.Name, true))
             {
                 return await DeleteAsync(project.Name , true);
             }
 
-            return await Task.FromResult(true);
+            return await Task.FromResult(false);
         }
 
 
@@ -152,7 +152,7 @@ namespace MineTra.Services
             while (true)
             {
                 //Check Project name is unique
-                var fileNameWithExt = System.IO.Path.ChangeExtension(newProjectName, Constants.ProjectFileExtension);
+                var fileNameWithExt = newProjectName + Constants.ProjectFileExtension;
                 // Uniqueness is checked against the project file only, not the metadata file.
                 if (await StorageLocation.CheckExistsAsync(fileNameWithExt) == ExistenceCheckResult.NotFound)
                 {
@@ -214,7 +214,7 @@ namespace MineTra.Services
             }
 
             // An existing target is overwritten only after the user agrees.
-            if (await storageFolder.CheckExistsAsync(System.IO.Path.ChangeExtension(fileName, Constants.ProjectFileExtension)) == ExistenceCheckResult.FileExists)
+            if (await storageFolder.CheckExistsAsync(fileName + Constants.ProjectFileExtension) == ExistenceCheckResult.FileExists)
             {
                 var confirm = await m_DialogService.ConfirmAsync("Configuration name already exists, overwrite?", "Warning", "Yes", "No");
                 if (!confirm)
@@ -225,6 +225,11 @@ namespace MineTra.Services
 
             //Load project - save with new name
             var project = await LoadAsync(projectName);
+            if (project == null)
+            {
+                return false;
+            }
+
             // Setting the name before saving makes SaveAsync write under the new name and skip its
             // own name prompt.
             project.Name = fileName;
@@ -254,7 +259,7 @@ namespace MineTra.Services
             }
 
             var storageFolder = StorageLocation;
-            var fileName = System.IO.Path.ChangeExtension(projectName, Constants.ProjectFileExtension);
+            var fileName = projectName + Constants.ProjectFileExtension;
             // A missing project file counts as already deleted; its metadata file is then left as
             // it is.
             if (await storageFolder.CheckExistsAsync(fileName) != ExistenceCheckResult.FileExists)
@@ -289,7 +294,7 @@ namespace MineTra.Services
         private async Task DeleteMetadataFileAsync(string projectName)
         {
             var storageFolder = StorageLocation;
-            var fileName = System.IO.Path.ChangeExtension(projectName, Constants.MetaFileExtension);
+            var fileName = projectName + Constants.MetaFileExtension;
             if (await storageFolder.CheckExistsAsync(fileName) != ExistenceCheckResult.FileExists)
             {
                 return;
@@ -312,7 +317,7 @@ namespace MineTra.Services
             try
             {
                 var storageFolder = StorageLocation;
-                var fileName = System.IO.Path.ChangeExtension(projectName, Constants.ProjectFileExtension);
+                var fileName = projectName + Constants.ProjectFileExtension;
 
                 //Load Project File
                 if (await storageFolder.CheckExistsAsync(fileName) == ExistenceCheckResult.NotFound)
@@ -346,7 +351,7 @@ namespace MineTra.Services
                 var transmitter = await m_TransmitterFactory.CreateTransmitter(projectFile, project.ProjectMetadata);
 
                 //Return the new project View Model
-                return new ProjectViewModel(m_TransmitterFactory.Create(transmitter), System.IO.Path.GetFileNameWithoutExtension(projectName))
+                return new ProjectViewModel(m_TransmitterFactory.Create(transmitter), projectName)
                 {
                     IsDirty = false
                 };
@@ -378,14 +383,13 @@ namespace MineTra.Services
                 if (string.IsNullOrEmpty(project.Name))
                 {
                     var result = await m_DialogService.PromptAsync("Enter configuration name", "Save configuration");
-                    if (!result.Ok)
+                    if (!result.Ok || string.IsNullOrEmpty(result.Text))
                     {
                         return false;
                     }
 
-                    // Text from the prompt is used as given; an empty answer gives an empty file
-                    // name here.
-                    fileName = System.IO.Path.ChangeExtension(result.Text, Constants.ProjectFileExtension);
+                    // Text from the prompt is used as given; an empty answer saves nothing.
+                    fileName = result.Text + Constants.ProjectFileExtension;
                     if (await storageFolder.CheckExistsAsync(fileName) == ExistenceCheckResult.FileExists)
                     {
                         var confirm = await m_DialogService.ConfirmAsync("Configuration name already exists, overwrite?", "Warning", "Yes", "No");
@@ -400,7 +404,7 @@ namespace MineTra.Services
                 }
                 else
                 {
-                    fileName = System.IO.Path.ChangeExtension(project.Name, Constants.ProjectFileExtension);
+                    fileName = project.Name + Constants.ProjectFileExtension;
                 }
 
                 //Serialise the object
@@ -460,7 +464,7 @@ namespace MineTra.Services
             {
                 var storageFolder = StorageLocation;
                 // The metadata file shares the project's base name and differs only in extension.
-                var fileName = System.IO.Path.ChangeExtension(projectName, Constants.MetaFileExtension);
+                var fileName = projectName + Constants.MetaFileExtension;
 
                 //Load Project File
                 if (await storageFolder.CheckExistsAsync(fileName) != ExistenceCheckResult.FileExists)

@@ -557,6 +557,40 @@ namespace MineTra.Tests
             again.WaitFor("Tag / User sign PUMP7");
         }
 
+        // Issue #21: names that differ only after a dot are two configurations with two files each.
+        [Fact]
+        public void NamesDifferingAfterADotAreKeptApart()
+        {
+            var phone = PhoneSession.Start();
+            SaveNew(phone, "TT 33", "Pump 1.0", "PUMP10");
+            SaveNew(phone, "TT 53", "Pump 1.1", "PUMP11");
+
+            var again = phone.Restart();
+            again.Tap("My Configurations");
+            again.Tap("row: Pump 1.0 | TT 33");
+            again.WaitFor("Tag / User sign PUMP10");
+        }
+
+        [Fact]
+        public void RenamingToANameDifferingAfterADotKeepsTheConfiguration()
+        {
+            var phone = PhoneSession.Start();
+            SaveNew(phone, "TT 33", "Pump 1.0", "PUMP7");
+            phone.Tap("My Configurations");
+            phone.Tap("row menu");
+            phone.Tap("Rename configuration");
+            phone.WaitFor("Enter new configuration name");
+            phone.Do("answer Pump 1.1");
+            if (phone.Screen.Contains("overwrite?"))
+                phone.Do("yes");
+            phone.WaitForGone("-- dialog:");
+
+            var again = phone.Restart();
+            again.Tap("My Configurations");
+            again.Tap("row: Pump 1.1");
+            again.WaitFor("Tag / User sign PUMP7");
+        }
+
         [Fact]
         public void LeavingAConfigurationWhoseSectionsWereOnlyLookedAtDoesNotAsk()
         {
