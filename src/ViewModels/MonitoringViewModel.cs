@@ -242,8 +242,14 @@ namespace MineTra.ViewModels
             string csvContent = "Date;Time;Temperature;Unit;CurrentLoop;Unit;Status\n";
 
             // The log is copied with ToArray before looping, because timer ticks can add records
-            // while the file is being built.
-            foreach (LogDataRecord logRecord in m_LogData.ToArray())
+            // while the file is being built; the lock keeps the copy from meeting an Add.
+            LogDataRecord[] logRecords;
+            lock (m_LogData)
+            {
+                logRecords = m_LogData.ToArray();
+            }
+
+            foreach (LogDataRecord logRecord in logRecords)
             {
                 string time = logRecord.LogTime.ToString("yyyy-MM-dd");
                 string date = logRecord.LogTime.ToString("HH:mm:ss");
@@ -584,15 +590,18 @@ namespace MineTra.ViewModels
 
         private void AddPointToMemoryLog(double temperature, TemperatureUnit temperatureUnit, double? current, string deviceStatus)
         {
-            m_LogData.Add(new LogDataRecord()
+            lock (m_LogData)
             {
-                LogTime = DateTime.Now,
-                LogTemperature = temperature,
-                LogTemperatureUnit = temperatureUnit,
-                LogCurrent = current,
-                LogCurrentUnit = new Unit("mA"),
-                DeviceStatus = deviceStatus
-            });
+                m_LogData.Add(new LogDataRecord()
+                {
+                    LogTime = DateTime.Now,
+                    LogTemperature = temperature,
+                    LogTemperatureUnit = temperatureUnit,
+                    LogCurrent = current,
+                    LogCurrentUnit = new Unit("mA"),
+                    DeviceStatus = deviceStatus
+                });
+            }
         }
 
         #endregion
@@ -649,13 +658,14 @@ namespace MineTra.ViewModels
                 m_ConnectionService.ConnectionChanged += OnConnectionChanged;
             }
 
-            // After returning from settings or simulation, the series, log and X counter restart
-            // from zero, and the axis title picks up a possibly changed sampling interval.
+            // After returning from settings or simulation, the series, log, statistics and X counter
+            // restart from zero, and the axis title picks up a possibly changed sampling interval.
             if (navigationMode == PageNavigationMode.Back)
             {
                 /* On returning to the page, we make sure to reset old data */
                 m_PlotSeries.Points.Clear();
                 m_LogData.Clear();
+                m_StatsCollector = new StatsCollector();
                 m_XVal = 0;
                 m_XAxis.Title = $"Samples ({MonitoringIntervalTitle})";
             }

@@ -108,6 +108,11 @@ namespace MineTra.Tests
             Assert.Equal("32.00", stats.Groups[2].Value);
             Assert.InRange(double.Parse(stats.Groups[3].Value, System.Globalization.CultureInfo.InvariantCulture), 22.01, 31.99);
 
+            // back from the settings, the numbers start again with the values read from then on
+            phone.Tap("[Settings]");
+            phone.Do("back");
+            phone.WaitFor("Min: 32.00°C, Max: 32.00°C, Mean: 32.00°C");
+
             phone.Tap("Show Plot");
             var chart = phone.WaitFor("chart:");
             Assert.DoesNotContain("Min:", chart);
