@@ -38,9 +38,7 @@ namespace MineTra.ViewModels {
             };
             // An open project's transmitter unit takes precedence over the stored setting. If
             // neither yields a match, FirstOrDefault returns null, and the setter ignores null.
-            if (projectService.CurrentProject != null) {
-                // Unlike the setter, this path does not null-check TransmitterViewModel or
-                // Transmitter.
+            if (projectService.CurrentProject != null && projectService.CurrentProject.TransmitterViewModel != null && projectService.CurrentProject.TransmitterViewModel.Transmitter != null) {
                 SelectedTemperatureUnit = TemperatureUnits.Where(x => x.Unit == projectService.CurrentProject.TransmitterViewModel.Transmitter.Unit).FirstOrDefault();
             } else {
                 SelectedTemperatureUnit = TemperatureUnits.Where(x => x.DisplayName == SettingsService.CurrentTemperatureUnit.DisplayName).FirstOrDefault();
