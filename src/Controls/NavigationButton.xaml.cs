@@ -98,12 +98,12 @@ namespace MineTra.Controls
             set { SetValue(ImageSourceProperty, value); }
         }
 
-        public ImageSource ImageName
+        public string ImageName
         {
-            // The value is stored as a string and turned into an ImageSource through the string
-            // conversion that ImageSource defines. The CachedImage in the XAML binds to this
-            // property.
-            get { return (ImageSource)(string)GetValue(ImageNameProperty); }
+            // The value is stored as a string. The CachedImage in the XAML binds to this property,
+            // and the binding turns it into an ImageSource through the string conversion that
+            // ImageSource defines.
+            get { return (string)GetValue(ImageNameProperty); }
             set { SetValue(ImageNameProperty, value); }
         }
         

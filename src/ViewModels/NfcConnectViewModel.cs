@@ -363,6 +363,11 @@ namespace MineTra.ViewModels
                     }
                 }
             }
+            catch (NfcAbortExcepetion)
+            {
+                // An abort from user cancel or timeout ends the scan loop without an alert.
+                return true;
+            }
             catch (TaskCanceledException)
             {
                 // A cancelled connect, for example on navigation away, ends the scan loop with no
