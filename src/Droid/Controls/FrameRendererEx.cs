@@ -47,6 +47,7 @@ namespace MineTra.Droid.Controls
                 e.PropertyName == FrameEx.BackgroundProperty.PropertyName)
         {
             RequestLayout();
+            Invalidate();
         }
     }
 

@@ -71,6 +71,9 @@ namespace MineTra.Droid.Controls
                 {
                     m_GradientShaderFactory.Colors = GradientContentView.GradientStops.Select(stop => stop.Color.ToAndroid().ToArgb()).ToArray();
                     m_GradientShaderFactory.Offsets = GradientContentView.GradientStops.Select(stop => stop.Offset).ToArray();
+                    // The drawable builds its shader only when its bounds change, so they are
+                    // cleared here and the next draw sets them again.
+                    m_ShapeDrawable.SetBounds(0, 0, 0, 0);
                     Invalidate();
                 }
                 else if (e.PropertyName == Xamarin.Forms.Layout.PaddingProperty.PropertyName)
@@ -87,6 +90,7 @@ namespace MineTra.Droid.Controls
                     // and the size together.
                     m_GradientShaderFactory.StartPoint = new PointF((float)GradientContentView.StartPoint.X, (float)GradientContentView.StartPoint.Y);
                     m_GradientShaderFactory.EndPoint = new PointF((float)GradientContentView.EndPoint.X, (float)GradientContentView.EndPoint.Y);
+                    m_ShapeDrawable.SetBounds(0, 0, 0, 0);
                     Invalidate();
                 }
             }
@@ -94,8 +98,8 @@ namespace MineTra.Droid.Controls
 
         protected override void OnDraw(Canvas canvas)
         {
-            // Bounds follow the canvas clip on every draw.
-            m_ShapeDrawable.SetBounds(canvas.ClipBounds.Left, canvas.ClipBounds.Top, canvas.ClipBounds.Right, canvas.ClipBounds.Bottom);
+            // Bounds follow the whole view on every draw, whatever part of it the canvas is clipped to.
+            m_ShapeDrawable.SetBounds(0, 0, Width, Height);
             m_ShapeDrawable.Draw(canvas);
 
             // The gradient is drawn first so the base content is painted over it.
