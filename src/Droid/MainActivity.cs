@@ -90,7 +90,7 @@ namespace MineTra.Droid
           var uri = Intent.Data;
           if (uri != null)
           {
-            var stream = ContentResolver.OpenInputStream(uri);
+            using (var stream = ContentResolver.OpenInputStream(uri))
             using (var ms = new MemoryStream())
             {
               stream.CopyTo(ms);

@@ -43,7 +43,8 @@ namespace MineTra.Services
                 // Before loading, this is an empty list, so every lookup returns null or nothing.
                 if (m_Transmitters == null)
                 {
-                    this.m_Transmitters = new List<TransmitterMetadata>();
+                    // Stored only while still null, so a list that the load stores meanwhile is kept.
+                    System.Threading.Interlocked.CompareExchange(ref this.m_Transmitters, new List<TransmitterMetadata>(), null);
                 }
 
                 return m_Transmitters;

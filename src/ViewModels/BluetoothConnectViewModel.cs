@@ -98,21 +98,22 @@ namespace MineTra.ViewModels
         }
 
         /// <summary>
-        /// Async void because it runs from a command. Every exception is swallowed below, so
+        /// Async void because it runs from a command. Every exception is caught below, so
         /// failures reach the user only through the alerts and the result value.
         /// </summary>
         private async void ConnectNewDevice(BluetoothDeviceViewModel deviceViewModel)
         {
             m_TaskTimer.BeginTask("BLE ConnectNewDevice");
-            Title = "Connecting to device...";
-            IsWorkInProgress = true;
             IsConnecting = true;
             IsReadOrWriteWorkInProgress = true;
             BluetoothConnectViewModelResult result = BluetoothConnectViewModelResult.Success;
 
             // Scanning is stopped before pairing or reading, and it runs again only through
-            // CloseCurrentDeviceAsync when the result is ConnectionLost.
+            // CloseCurrentDeviceAsync when the result is ConnectionLost. The stop resets the title
+            // and the busy flag, so they are set after it.
             await StopScanAsync();
+            Title = "Connecting to device...";
+            IsWorkInProgress = true;
 
             try
             {
@@ -198,7 +199,13 @@ namespace MineTra.ViewModels
             }
             catch (Exception)
             {
-                // Ignored
+                // The deliberate throws above have alerted and set ConnectionLost already; any
+                // other exception is alerted here and ends in a rescan too.
+                if (result != BluetoothConnectViewModelResult.ConnectionLost)
+                {
+                    await DialogService.AlertAsync("Connection failed. Rescanning.", null, null);
+                    result = BluetoothConnectViewModelResult.ConnectionLost;
+                }
             }
             finally
             {
@@ -615,6 +622,7 @@ namespace MineTra.ViewModels
             IsWorkInProgress = true;
             // One-shot timer: a due time of ScanInterval and a period of Timeout.Infinite, so the
             // scan stops after 20 s.
+            m_ScanTimer?.Dispose();
             m_ScanTimer = new Timer(OnScanTimerTick, null, ScanInterval, Timeout.Infinite);
             IsAnimating = true;
             await m_BluetoothConnectionService.StartScanAsync();

@@ -115,7 +115,11 @@ namespace MineTra.ViewModels {
 
         public bool IsCurrentValid {
             get { return m_IsCurrentValid; }
-            set { SetProperty<bool>(ref m_IsCurrentValid, value); }
+            set {
+                // The start command's enable check reads this flag, so it is re-queried on a change.
+                if (SetProperty<bool>(ref m_IsCurrentValid, value))
+                    (StartSimulationCommand as DelegateCommand)?.NotifyCanExecuteChanged();
+            }
         }
 
         protected override void Activate(PageInfo pageInfo) {

@@ -46,6 +46,9 @@ namespace MineTra.ViewModels
 
         private Timer m_AnimationTimer;
 
+        // Held while the animation timer is disposed or re-armed, so a tick never re-arms a disposed one.
+        private readonly object m_AnimationLock = new object();
+
         // Store animation images locally.
         private readonly string[] m_EmptyAnimationImages;
 
@@ -619,10 +622,13 @@ namespace MineTra.ViewModels
         /// </summary>
         private async void StopAnimation()
         {
-            if (m_AnimationTimer != null)
+            lock (m_AnimationLock)
             {
-                m_AnimationTimer.Dispose();
-                m_AnimationTimer = null;
+                if (m_AnimationTimer != null)
+                {
+                    m_AnimationTimer.Dispose();
+                    m_AnimationTimer = null;
+                }
             }
 
             m_CurrentAnimationImageIndex = 0;
@@ -657,7 +663,10 @@ namespace MineTra.ViewModels
 
             // Re-arms only if the animation was not stopped meanwhile; after a stop the field is
             // null and no further tick is scheduled.
-            m_AnimationTimer?.Change(AnimationInterval, -1);
+            lock (m_AnimationLock)
+            {
+                m_AnimationTimer?.Change(AnimationInterval, -1);
+            }
         }
 
         private async void NfcConnectionService_TagReceived(object sender, EventArgs e)

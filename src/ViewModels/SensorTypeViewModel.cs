@@ -253,9 +253,10 @@ namespace MineTra.ViewModels
       get
       {
         // 273.15 K is shown in the transmitter's unit, or in the app setting before a transmitter
-        // is attached; the label always uses the app setting's display name.
-        var sensorTemp = TemperatureConverter.ConvertValue(273.15, TemperatureUnit.Kelvin, TransmitterViewModel != null ? TransmitterViewModel.Transmitter.Unit : m_SettingsService.CurrentTemperatureUnit.Unit, false);
-        return $"Pt X resistance at {sensorTemp:N0} {m_SettingsService.CurrentTemperatureUnit.DisplayName} (10 - 1000 Ω)";
+        // is attached; the label uses the display name of that same unit.
+        var unit = TransmitterViewModel != null ? TransmitterViewModel.Transmitter.Unit : m_SettingsService.CurrentTemperatureUnit.Unit;
+        var sensorTemp = TemperatureConverter.ConvertValue(273.15, TemperatureUnit.Kelvin, unit, false);
+        return $"Pt X resistance at {sensorTemp:N0} {TemperatureUnitViewModel.GetDisplayName(unit)} (10 - 1000 Ω)";
       }
     }
 
