@@ -557,7 +557,7 @@ namespace MineTra.Tests
             again.WaitFor("Tag / User sign PUMP7");
         }
 
-        // Issue #21: names that differ only after a dot are two configurations with two files each.
+        // Names that differ only after a dot are two configurations with two files each.
         [Fact]
         public void NamesDifferingAfterADotAreKeptApart()
         {
