@@ -32,7 +32,7 @@ namespace MineTra.Droid.Controls
             // not scale with density.
             m_EditText.TextSize = 16;
             m_EditText.Gravity = GravityFlags.Right;
-            m_EditText.SetPadding(m_EditText.PaddingLeft, m_EditText.PaddingTop, 20, m_EditText.PaddingEnd);
+            m_EditText.SetPadding(m_EditText.PaddingLeft, m_EditText.PaddingTop, 20, m_EditText.PaddingBottom);
             m_EditText.SetBackgroundColor(Color.Transparent);
             m_EditText.Background.SetColorFilter(Color.White, PorterDuff.Mode.SrcAtop);
 

@@ -41,7 +41,7 @@ namespace Android.Views
 
         public int PaddingRight { get; private set; }
 
-        public int PaddingEnd => PaddingRight;
+        public int PaddingBottom { get; private set; }
 
         public void SetWillNotDraw(bool willNotDraw)
         {
@@ -58,6 +58,7 @@ namespace Android.Views
             PaddingLeft = left;
             PaddingTop = top;
             PaddingRight = right;
+            PaddingBottom = bottom;
         }
 
         public void Layout(int l, int t, int r, int b)
