@@ -322,18 +322,21 @@ namespace MineTra.Tests
         public void MyConfigurationsRenamesThroughTheRowMenu()
         {
             var phone = PhoneSession.Start();
-            SaveNew(phone, "TT 33", "Pump", "PUMP7");
+            // The new name differs from the old only after a dot, and each has its own files.
+            SaveNew(phone, "TT 33", "Pump 1.0", "PUMP7");
             phone.Tap("My Configurations");
             phone.Tap("row menu");
             phone.Tap("Rename configuration");
             phone.WaitFor("Enter new configuration name");
-            phone.Do("answer Boiler");
-            phone.WaitFor("row: Boiler | TT 33");
+            phone.Do("answer Pump 1.1");
+            phone.WaitFor("row: Pump 1.1 | TT 33");
 
             var again = phone.Restart();
             again.Tap("My Configurations");
-            var list = again.WaitFor("row: Boiler");
-            Assert.DoesNotContain("row: Pump", list);
+            var list = again.WaitFor("row: Pump 1.1");
+            Assert.DoesNotContain("row: Pump 1.0", list);
+            again.Tap("row: Pump 1.1");
+            again.WaitFor("Tag / User sign PUMP7");
         }
 
         [Fact]
@@ -569,26 +572,6 @@ namespace MineTra.Tests
             again.Tap("My Configurations");
             again.Tap("row: Pump 1.0 | TT 33");
             again.WaitFor("Tag / User sign PUMP10");
-        }
-
-        [Fact]
-        public void RenamingToANameDifferingAfterADotKeepsTheConfiguration()
-        {
-            var phone = PhoneSession.Start();
-            SaveNew(phone, "TT 33", "Pump 1.0", "PUMP7");
-            phone.Tap("My Configurations");
-            phone.Tap("row menu");
-            phone.Tap("Rename configuration");
-            phone.WaitFor("Enter new configuration name");
-            phone.Do("answer Pump 1.1");
-            if (phone.Screen.Contains("overwrite?"))
-                phone.Do("yes");
-            phone.WaitForGone("-- dialog:");
-
-            var again = phone.Restart();
-            again.Tap("My Configurations");
-            again.Tap("row: Pump 1.1");
-            again.WaitFor("Tag / User sign PUMP7");
         }
 
         [Fact]
