@@ -1,6 +1,6 @@
-// A text entry row (missing from the first commit), laid out like ToggleSwitch: icon, header, the entry with an
+// A text entry row, laid out like ToggleSwitch: icon, header, the entry with an
 // optional unit, and a separator line.
-using MineTra.ValueConverters;
+using MineTra.Converters;
 using Xamarin.Forms;
 
 namespace MineTra.Controls
@@ -37,7 +37,7 @@ namespace MineTra.Controls
             unit.SetBinding(Label.TextProperty, new Binding(nameof(Unit), source: this));
             unit.SetBinding(Label.FontSizeProperty, new Binding(nameof(TextSize), source: this));
             unit.SetBinding(Label.TextColorProperty, new Binding(nameof(TextColor), source: this));
-            unit.SetBinding(IsVisibleProperty, new Binding(nameof(Unit), source: this, converter: new StringEmptyToBoolValueConverter()));
+            unit.SetBinding(IsVisibleProperty, new Binding(nameof(Unit), source: this, converter: new StringNullOrEmptyBoolConverter()));
 
             var input = new StackLayout
             {

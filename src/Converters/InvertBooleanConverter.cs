@@ -1,5 +1,4 @@
-// The value converter that App.xaml declares as InvertBooleanConverter (missing from the first commit): true when the
-// value is not true.
+// The value converter that inverts a flag: true when the value is not true.
 using System;
 using System.Globalization;
 using Xamarin.Forms;

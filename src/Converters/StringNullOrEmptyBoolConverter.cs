@@ -1,5 +1,4 @@
-// The value converter that App.xaml declares as StringNullOrEmptyBoolConverter (missing from the first commit): true
-// when the text is not empty, so a row with no text is hidden.
+// The value converter that is true when the text is not empty, so a row or line with no text is hidden.
 using System;
 using System.Globalization;
 using Xamarin.Forms;
