@@ -61,7 +61,7 @@ namespace MineTra.Controls
         /// </summary>
         public static readonly BindableProperty HasImageSourceProperty =
           BindableProperty.Create(
-              "HasImageSourceProperty",
+              "HasImageSource",
               typeof(Boolean),
               typeof(ContentViewControl),
               false,
