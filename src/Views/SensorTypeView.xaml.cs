@@ -12,10 +12,10 @@ namespace MineTra.Views
   [PageExport(typeof(SensorTypeViewModel))]
   public partial class SensorTypeView : ContentPage
   {
-    #region '' - DefaultConstructor -
+    #region DefaultConstructor
     /// <summary>
-    /// ''' Initializes a new instance of the <see cref="SensorTypeView"/> class. 
-    /// ''' </summary>
+    /// Initializes a new instance of the <see cref="SensorTypeView"/> class. 
+    /// </summary>
     public SensorTypeView()
     { 
       // Loads the XAML layout whose sections show or hide by view model flags; PageExport pairs
