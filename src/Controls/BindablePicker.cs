@@ -1,4 +1,4 @@
-// The XF Picker that PickerRenderer draws (missing from the first commit): it adds the colour shown while disabled,
+// The XF Picker that PickerRenderer draws: it adds the colour shown while disabled,
 // and a text size.
 using Xamarin.Forms;
 

@@ -1,4 +1,4 @@
-// Base of ImageButtonEx and MainButton (missing from the first commit): a ContentViewControl with the border values
+// Base of ImageButtonEx and MainButton: a ContentViewControl with the border values
 // that ImageButtonEx hands to its FrameEx.
 using Xamarin.Forms;
 

@@ -1,4 +1,4 @@
-// A ListView that runs a command for the tapped item (missing from the first commit).
+// A ListView that runs a command for the tapped item.
 using System.Windows.Input;
 using Xamarin.Forms;
 

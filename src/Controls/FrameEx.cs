@@ -1,4 +1,4 @@
-// A Frame that FrameRendererEx draws as a rounded path (missing from the first commit): fill Background, stroke
+// A Frame that FrameRendererEx draws as a rounded path: fill Background, stroke
 // OutlineColor BorderWidth wide.
 using Xamarin.Forms;
 

@@ -1,4 +1,4 @@
-// A ContentView with a linear gradient behind its content (missing from the first commit); GradientContentViewRenderer
+// A ContentView with a linear gradient behind its content; GradientContentViewRenderer
 // paints it. StartPoint and EndPoint are fractions of the view's size.
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -1,4 +1,4 @@
-// A Label that shows a glyph of the app's icon font (missing from the first commit); IconLabelRenderer sets the font.
+// A Label that shows a glyph of the app's icon font; IconLabelRenderer sets the font.
 using MineTra.Enums;
 using Xamarin.Forms;
 

@@ -1,4 +1,4 @@
-// A picker row (missing from the first commit), laid out like ToggleSwitch: icon, header, a BindablePicker (style
+// A picker row, laid out like ToggleSwitch: icon, header, a BindablePicker (style
 // BindablePickerStyle) showing the items by ToString(), and a separator line.
 using System.Collections;
 using System.ComponentModel;

@@ -1,4 +1,4 @@
-// The list of saved configurations (missing from the first commit): a plain ListView, since each row's
+// The list of saved configurations: a plain ListView, since each row's
 // NavigationButton handles its own taps.
 using Xamarin.Forms;
 

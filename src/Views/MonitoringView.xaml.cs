@@ -1,4 +1,4 @@
-// The page for MonitoringViewModel (missing from the first commit). It tells the view model whether it is shown in
+// The page for MonitoringViewModel. It tells the view model whether it is shown in
 // landscape, which switches to the numeric display; nothing else sets IsLandscape.
 using MineTra.ViewModels;
 using Okra.Navigation;
