@@ -12,7 +12,7 @@ using Xunit;
 
 namespace MineTra.Tests
 {
-    // Issue #8: new, edit, save, My Configurations, export, import and the settings, as a user goes.
+    // The configuration jobs: new, edit, save, My Configurations, export, import and the settings, as a user goes.
     public class ConfigurationJobTests
     {
         //------------------------------------------------------------
