@@ -202,7 +202,7 @@ namespace MineTra.ViewModels
                     return;
                 }
 
-                ((DelegateCommand<object>)ScanCommand).NotifyCanExecuteChanged();
+                ScanCommand.NotifyCanExecuteChanged();
             }
         }
 
@@ -212,7 +212,7 @@ namespace MineTra.ViewModels
             // here too.
             base.OnIsWorkInProgressChanged();
 
-            ((DelegateCommand<object>)ScanCommand).NotifyCanExecuteChanged();
+            ScanCommand.NotifyCanExecuteChanged();
         }
 
         /// <summary>
