@@ -570,9 +570,9 @@ namespace MineTra.ViewModels
                 // If the page below this one is not Home, this page is popped first so the
                 // configuration page replaces it. For example, with a stack of Home, X and this
                 // page, the count is 3 and entry 1 is X, so GoBack runs before navigating.
-                var existingPage = NavigationManager.NavigationStack;
-                var count = existingPage.Count;
-                if (count >= 2 && existingPage[count-2].PageName != "Home")
+                var navigationStack = NavigationManager.NavigationStack;
+                var count = navigationStack.Count;
+                if (count >= 2 && navigationStack[count-2].PageName != "Home")
                     GoBack();
 
                 NavigationManager.NavigateTo(typeof(ConfigurationViewModel), new ProjectViewModel(transmitterViewModel), true);
