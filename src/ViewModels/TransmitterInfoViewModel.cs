@@ -77,14 +77,13 @@ namespace MineTra.ViewModels {
         /// Otherwise it hands the whole metadata to a browse page so the user can choose.
         /// </summary>
         private void BrowseToProductPage() {
-            var kat = this.TransmitterViewModel.Transmitter.Metadata;
-            var sub = kat.GetSubCategoryByProductId(TransmitterViewModel.Transmitter.ProductId);
-            if (sub != null) {
-                string path = sub.Link;
-                this.BrowserService.OpenUri(path);
+            var metadata = this.TransmitterViewModel.Transmitter.Metadata;
+            var subCategory = metadata.GetSubCategoryByProductId(TransmitterViewModel.Transmitter.ProductId);
+            if (subCategory != null) {
+                this.BrowserService.OpenUri(subCategory.Link);
             }
             else {
-                NavigationManager.NavigateTo(typeof(BrowseToProductViewModel), kat, completeNavigation: false);
+                NavigationManager.NavigateTo(typeof(BrowseToProductViewModel), metadata, completeNavigation: false);
             }
         }
 
