@@ -61,7 +61,7 @@ namespace MineTra.ViewModels {
         /// the query throw.
         /// </summary>
         private ObservableCollection<GroupedList> GroupSensorTypes() {
-            ObservableCollection<GroupedList> groupedOtherList = new ObservableCollection<GroupedList>();
+            ObservableCollection<GroupedList> groupedSensorTypes = new ObservableCollection<GroupedList>();
             GroupedList groupedOther = null;
             // Group items on group, order by groups  
             var query = from item in this.SensorTypes
@@ -79,13 +79,13 @@ namespace MineTra.ViewModels {
                 if (info.Name == "Other") {
                     groupedOther = info;
                 } else {
-                    groupedOtherList.Add(info);
+                    groupedSensorTypes.Add(info);
                 }
             }
             if (groupedOther != null) {
-                groupedOtherList.Add(groupedOther);
+                groupedSensorTypes.Add(groupedOther);
             }
-            return groupedOtherList;
+            return groupedSensorTypes;
         }
     }
 }
