@@ -1,4 +1,4 @@
-// The view model around one transmitter (missing from the first commit): the texts the configuration pages show,
+// The view model around one transmitter: the texts the configuration pages show,
 // the editable values as text with their validity flags, and a dirty flag that includes the transmitter's own.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// The app's base for page view models (missing from the first commit): the title, the navigation context and the
+// The app's base for page view models: the title, the navigation context and the
 // hooks that the navigation calls (through Okra.Navigation.INavigationTarget).
 using System;
 using System.Threading.Tasks;
