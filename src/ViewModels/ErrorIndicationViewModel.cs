@@ -6,9 +6,9 @@ namespace MineTra.ViewModels
     {
         public ErrorIndication ErrorIndication { get; set; }
 
-        public ErrorIndicationViewModel(ErrorIndication errroIndicator) 
+        public ErrorIndicationViewModel(ErrorIndication errorIndication) 
         {
-            ErrorIndication = errroIndicator;
+            ErrorIndication = errorIndication;
         }
 
         /// <summary>
