@@ -27,7 +27,7 @@ namespace MineTra.ViewModels
     private string m_Header;
     private bool m_IsAnimating;
     private string m_Title;
-    private bool m_IsConnected;
+    private bool m_IsConnectionEnabled;
 
     public abstract Task EnableAsync();
     public abstract Task DisableAsync();
@@ -126,9 +126,9 @@ namespace MineTra.ViewModels
 
     public bool IsConnectionEnabled
     {
-      get { return m_IsConnected; }
+      get { return m_IsConnectionEnabled; }
       // Raises "CanScan" by name so bindings to it refresh when the connection flag flips.
-      set { if (SetProperty(ref m_IsConnected, value)) OnPropertyChanged("CanScan"); }
+      set { if (SetProperty(ref m_IsConnectionEnabled, value)) OnPropertyChanged("CanScan"); }
     }
 
     public bool IsSaving
