@@ -126,8 +126,8 @@ namespace MineTra.ViewModels
             NavigationManager.NavigationStack.NavigatedTo -= NavigationStack_NavigatedTo;
             NavigationManager.NavigationStack.NavigatedTo += NavigationStack_NavigatedTo;
 
-            NavigationManager.NavigationStack.NavigatingFrom -= NavigationStack_NavigatedFrom;
-            NavigationManager.NavigationStack.NavigatingFrom += NavigationStack_NavigatedFrom;
+            NavigationManager.NavigationStack.NavigatingFrom -= NavigationStack_NavigatingFrom;
+            NavigationManager.NavigationStack.NavigatingFrom += NavigationStack_NavigatingFrom;
 
             // Offered only when returning to this page with unsaved changes; forward navigation to
             // Home does not ask.
@@ -160,7 +160,7 @@ namespace MineTra.ViewModels
             }
         }
 
-        private void NavigationStack_NavigatedFrom(object sender, PageNavigationEventArgs e)
+        private void NavigationStack_NavigatingFrom(object sender, PageNavigationEventArgs e)
         {
             for (var i = NavigationManager.NavigationStack.Count - 1; i >= 0; i--)
             {
