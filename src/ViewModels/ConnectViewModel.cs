@@ -613,7 +613,7 @@ namespace MineTra.ViewModels
             if (m_AnimationTimer == null)
             {
                 // Initial animation tick should be executed after some time to avoid useless startup overhead.
-                m_AnimationTimer = new Timer(OnAnimationTimerTick, null, AnimationInterval, -1);
+                m_AnimationTimer = new Timer(OnAnimationTimerTick, null, AnimationInterval, Timeout.Infinite);
             }
         }
 
@@ -665,7 +665,7 @@ namespace MineTra.ViewModels
             // null and no further tick is scheduled.
             lock (m_AnimationLock)
             {
-                m_AnimationTimer?.Change(AnimationInterval, -1);
+                m_AnimationTimer?.Change(AnimationInterval, Timeout.Infinite);
             }
         }
 
