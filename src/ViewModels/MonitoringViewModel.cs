@@ -251,8 +251,8 @@ namespace MineTra.ViewModels
 
             foreach (LogDataRecord logRecord in logRecords)
             {
-                string time = logRecord.LogTime.ToString("yyyy-MM-dd");
-                string date = logRecord.LogTime.ToString("HH:mm:ss");
+                string date = logRecord.LogTime.ToString("yyyy-MM-dd");
+                string time = logRecord.LogTime.ToString("HH:mm:ss");
 
                 // InvariantCulture keeps the decimal point a '.', so it cannot clash with the ';'
                 // field separator whatever the device locale is.
@@ -264,7 +264,7 @@ namespace MineTra.ViewModels
                 string current = logRecord.LogCurrent?.ToString("F2", System.Globalization.CultureInfo.InvariantCulture) ?? "";
                 string currentUnit = logRecord.LogCurrentUnit.DisplayName;
 
-                csvContent += $"{time};{date};{temperature};{temperatureUnit};{current};{currentUnit};{logRecord.DeviceStatus}\n";
+                csvContent += $"{date};{time};{temperature};{temperatureUnit};{current};{currentUnit};{logRecord.DeviceStatus}\n";
             }
 
             string fileName = $"MonitorLog_{DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss")}.csv";
