@@ -42,8 +42,7 @@ namespace MineTra.ViewModels
         /// on the previous one.
         /// </summary>
         private void SubCategorySelected(TransmitterMetadataSubCategory subCategory) {
-            var link = subCategory.Link;
-            m_BrowserService.OpenUri(link);
+            m_BrowserService.OpenUri(subCategory.Link);
             GoBack();
         }
     }
