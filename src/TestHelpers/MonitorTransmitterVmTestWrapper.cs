@@ -10,7 +10,7 @@ namespace MineTra.TestHelpers
         {
         }
 
-        public static MonitorTransmitterVmTestWrapper GetTransmittorVMForMonitorTesting()
+        public static MonitorTransmitterVmTestWrapper GetTransmitterVMForMonitorTesting()
         {
             var monitorVm = new MonitorTransmitterVmTestWrapper
             {
