@@ -52,7 +52,7 @@ namespace MineTra.Data
 	        if (selectSector)
 	            return true;
 
-            byte[] commmandPacket1 = {SectorSelectCommand, 0xFF};
+            byte[] commandPacket1 = {SectorSelectCommand, 0xFF};
             byte[] commandPacket2 = {sector, 0x00, 0x00, 0x00};
 
             // Each transfer error is swallowed, because the tag may not answer the select packets.
@@ -62,7 +62,7 @@ namespace MineTra.Data
 	        {
                 try
                 {
-                    await TransceiveAsync(commmandPacket1);
+                    await TransceiveAsync(commandPacket1);
                 }
                 catch { }
                 try
