@@ -190,12 +190,12 @@ namespace MineTra.Data
 
     }
 
-    public class NfcAbortExcepetion : Exception
+    public class NfcAbortException : Exception
     {
 
     }
 
-    public class NfcUnknownTagExcepetion : Exception
+    public class NfcUnknownTagException : Exception
     {
 
     }

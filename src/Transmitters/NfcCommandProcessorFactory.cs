@@ -24,14 +24,14 @@ namespace MineTra.Transmitters
                 // else is rejected.
                 if(!NT3H2211_VERSION.SequenceEqual(version) && !LPC8N04_VERSION.SequenceEqual(version))
                 {
-                    throw new NfcUnknownTagExcepetion();
+                    throw new NfcUnknownTagException();
                 }
             }
             else
             {
                 // works only with nt 3 h 2211 based tags, which semes should be all
 
-                throw new NfcUnknownTagExcepetion();
+                throw new NfcUnknownTagException();
             }
             // The processor is built with the manufacturer id read from the device, so that read
             // must succeed first.

@@ -283,7 +283,7 @@ namespace MineTra.ViewModels
                                 m_NfcConnectionService.EndManualScan("");
                             }
                         }
-                        catch (NfcUnknownTagExcepetion ex)
+                        catch (NfcUnknownTagException ex)
                         {
                             exception = ex;
                         }
@@ -294,18 +294,18 @@ namespace MineTra.ViewModels
                         catch (NfcUserCancelException)
                         {
                             //Unless user press back during processing but has not found any device yet, this will not be called.
-                            throw new NfcAbortExcepetion();
+                            throw new NfcAbortException();
                         }
                         catch (NfcTimeoutException)
                         {
-                            throw new NfcAbortExcepetion();
+                            throw new NfcAbortException();
                         }
                         catch (TagLostException ex)
                         {
                             exception = ex;
                         }
 
-                        if (exception is NfcUnknownTagExcepetion ex1)
+                        if (exception is NfcUnknownTagException ex1)
                         {
                             await AlertErrorAsync("Unknown NFC tag type");
                             return false;
@@ -363,7 +363,7 @@ namespace MineTra.ViewModels
                     }
                 }
             }
-            catch (NfcAbortExcepetion)
+            catch (NfcAbortException)
             {
                 // An abort from user cancel or timeout ends the scan loop without an alert.
                 return true;
@@ -472,13 +472,13 @@ namespace MineTra.ViewModels
                         catch (NfcUserCancelException)
                         {
                             //Unless user press back during processing but has not found any device yet, this will not be called.
-                            throw new NfcAbortExcepetion();
+                            throw new NfcAbortException();
                         }
                         catch (NfcTimeoutException)
                         {
-                            throw new NfcAbortExcepetion();
+                            throw new NfcAbortException();
                         }
-                        catch (NfcUnknownTagExcepetion ex)
+                        catch (NfcUnknownTagException ex)
                         {
                             exception = ex;
                         }
@@ -491,7 +491,7 @@ namespace MineTra.ViewModels
                             exception = ex;
                         }
 
-                        if (exception is NfcUnknownTagExcepetion ex1)
+                        if (exception is NfcUnknownTagException ex1)
                         {
                             await AlertErrorAsync("Unknown NFC tag type");
                             return false;
@@ -548,7 +548,7 @@ namespace MineTra.ViewModels
                     return false;
                 }
             }
-            catch (NfcAbortExcepetion)
+            catch (NfcAbortException)
             {
                 // An abort from user cancel or timeout ends the scan loop without an alert.
                 return true;
@@ -676,7 +676,7 @@ namespace MineTra.ViewModels
                                 isCompleted = await ReadConfigurationAsync();
                             }
                         }
-                        catch (NfcAbortExcepetion)
+                        catch (NfcAbortException)
                         {
                             GoBack();
                             isCompleted = true;
@@ -732,7 +732,7 @@ namespace MineTra.ViewModels
 
         /// <summary>
         /// Resets the device to defaults. True means it succeeded. False means it failed or was
-        /// cancelled, and StartScan scans again. NfcAbortExcepetion is passed up to the caller.
+        /// cancelled, and StartScan scans again. NfcAbortException is passed up to the caller.
         /// </summary>
         private async Task<bool> ResetToDefaultAsync()
         {
@@ -772,13 +772,13 @@ namespace MineTra.ViewModels
                         catch (NfcUserCancelException)
                         {
                             //Unless user press back during processing but has not found any device yet, this will not be called.
-                            throw new NfcAbortExcepetion();
+                            throw new NfcAbortException();
                         }
                         catch (NfcTimeoutException)
                         {
-                            throw new NfcAbortExcepetion();
+                            throw new NfcAbortException();
                         }
-                        catch (NfcUnknownTagExcepetion ex)
+                        catch (NfcUnknownTagException ex)
                         {
                             exception = ex;
                         }
@@ -791,7 +791,7 @@ namespace MineTra.ViewModels
                             exception = ex;
                         }
 
-                        if (exception is NfcUnknownTagExcepetion ex1)
+                        if (exception is NfcUnknownTagException ex1)
                         {
                             await AlertErrorAsync("Unknown NFC tag type");
                             return false;
@@ -836,7 +836,7 @@ namespace MineTra.ViewModels
                     }
                 }
             }
-            catch (NfcAbortExcepetion)
+            catch (NfcAbortException)
             {
                 //Need to tell calling function to cancel command.
                 throw;
@@ -908,7 +908,7 @@ namespace MineTra.ViewModels
                 {
                     await AlertErrorAsync("Change Password not supported offline");
                 }
-                catch (NfcUnknownTagExcepetion)
+                catch (NfcUnknownTagException)
                 {
                     await AlertErrorAsync("Unknown NFC tag type");
                     GoBack();
@@ -1016,7 +1016,7 @@ namespace MineTra.ViewModels
                     GoBack();
                     return true;
                 }
-                catch (NfcUnknownTagExcepetion)
+                catch (NfcUnknownTagException)
                 {
                     await AlertErrorAsync("Unknown NFC tag type");
                     GoBack();
