@@ -1,4 +1,4 @@
-// The base of BluetoothCommandProtocol (missing from the first commit): frames commands through the
+// The base of BluetoothCommandProtocol: frames commands through the
 // BluetoothCommandInterface, gathers the notification chunks into reply frames and matches them to the command sent.
 using System;
 using System.Collections.Generic;

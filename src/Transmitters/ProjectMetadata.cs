@@ -1,4 +1,4 @@
-// The summary saved beside each project file (missing from the first commit): which transmitter the project is for,
+// The summary saved beside each project file: which transmitter the project is for,
 // and the project's name. Json.NET fills it through the constructor, whose parameter names match the properties.
 namespace MineTra.Transmitters
 {

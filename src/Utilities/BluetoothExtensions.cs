@@ -1,4 +1,4 @@
-// Extensions for the Bluetooth path (missing from the first commit): WithTimeout for the command writes and
+// Extensions for the Bluetooth path: WithTimeout for the command writes and
 // GetAddress, the device's key in the list of scanned devices.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Reads the text files embedded in the app assembly (missing from the first commit). Each file is embedded under
+// Reads the text files embedded in the app assembly. Each file is embedded under
 // its path relative to src/ with '/' separators as its resource name, e.g. "Licenses/Splat.txt".
 using System.Collections.Generic;
 using System.IO;
