@@ -67,8 +67,8 @@ namespace MineTra.Transmitters
 				{
 					// The current device configuration is read first so fields not edited here,
 					// and the write-disabled flag, come from the device.
-					var temporary = await ReadConfigurationOnlineAsync(device, password);
-					configuration.UpdateFromTransmitter(temporary);
+					var deviceConfiguration = await ReadConfigurationOnlineAsync(device, password);
+					configuration.UpdateFromTransmitter(deviceConfiguration);
 					if (configuration.IsWriteDisabled)
 					{
 						throw new NfcException(new NfcResponse(ResponseCode.WriteProtected, CommandSectionSize, null));
@@ -503,13 +503,13 @@ namespace MineTra.Transmitters
 			try
 			{
 				NfcTransmitterConfiguration.ConfigurationHeader configurationHeader;
-				NfcTransmitterConfiguration.ConfigurationUser configuratoinUser;
+				NfcTransmitterConfiguration.ConfigurationUser configurationUser;
 				using (var reader = new ByteReader(data))
 				{
 					configurationHeader = new NfcTransmitterConfiguration.ConfigurationHeader(reader);
-					configuratoinUser = new NfcTransmitterConfiguration.ConfigurationUser(reader);
+					configurationUser = new NfcTransmitterConfiguration.ConfigurationUser(reader);
 				}
-				return new NfcTransmitterConfiguration(configurationHeader, configuratoinUser, factory);
+				return new NfcTransmitterConfiguration(configurationHeader, configurationUser, factory);
 			}
 			catch
 			{
@@ -526,20 +526,20 @@ namespace MineTra.Transmitters
 		private static Boolean IsValidPassword(NfcTransmitterConfiguration configuration, String password)
 		{
 			String passwordToUse = GetActualPassword(password);
-			byte[] passwordHash;
+			byte[] hashInput;
 			using (ByteWriter byteWriter = new ByteWriter())
 			{
 				byteWriter.WriteASCIIString(passwordToUse, PasswordLength);
 				byteWriter.WriteUint32(configuration.User.ConfigCounter);
 				byteWriter.WriteASCIIString(configuration.Factory.SerialNumber, 16);
-				passwordHash = byteWriter.ToArray();
+				hashInput = byteWriter.ToArray();
 			}
 
 			// The device stores SHA-1 over password (8 bytes), config counter and serial number
 			// (16 bytes); the counter makes the stored hash change with every configuration
 			// change.
 			SHA1 hasher = new SHA1CryptoServiceProvider();
-			byte[] hashedPassword = hasher.ComputeHash(passwordHash);
+			byte[] hashedPassword = hasher.ComputeHash(hashInput);
 
 			// CommandArgument of the read section holds the expected hash.
 			return hashedPassword.SequenceEqual(configuration.Header.CommandArgument);
@@ -663,20 +663,20 @@ namespace MineTra.Transmitters
 			}
 		}
 
-		private void GetMonitoringDataFromLog(MonitoringData monitoringData, String apiVersion, byte[] deviceStatusData)
+		private void GetMonitoringDataFromLog(MonitoringData monitoringData, String apiVersion, byte[] logData)
 		{
-			using (var deviceStatusDataReader = new ByteReader(deviceStatusData))
+			using (var logDataReader = new ByteReader(logData))
 			{
 				// Skips fixed leading fields of the log record; the order and widths of these
 				// reads must match the record layout exactly or every later value shifts.
-				deviceStatusDataReader.ReadUint32();
-				deviceStatusDataReader.ReadUint32();
-				deviceStatusDataReader.ReadByte();
-				deviceStatusDataReader.ReadByte();
-				monitoringData.Data = deviceStatusDataReader.ReadFloat();
-				deviceStatusDataReader.ReadByte();
-				deviceStatusDataReader.ReadByte();
-				deviceStatusDataReader.ReadInt32();
+				logDataReader.ReadUint32();
+				logDataReader.ReadUint32();
+				logDataReader.ReadByte();
+				logDataReader.ReadByte();
+				monitoringData.Data = logDataReader.ReadFloat();
+				logDataReader.ReadByte();
+				logDataReader.ReadByte();
+				logDataReader.ReadInt32();
 				monitoringData.Current = 0;
 
 
@@ -690,9 +690,9 @@ namespace MineTra.Transmitters
 					// end, the catch swallows it and Current stays 0.
 					do
 					{
-						dynamicVariablesLoopCurrent = deviceStatusDataReader.ReadByte();
-						unitsCode = deviceStatusDataReader.ReadByte();
-						loopCurrent = deviceStatusDataReader.ReadInt32();
+						dynamicVariablesLoopCurrent = logDataReader.ReadByte();
+						unitsCode = logDataReader.ReadByte();
+						loopCurrent = logDataReader.ReadInt32();
 					}
 					while((dynamicVariablesLoopCurrent != DynamicVariableLoopCurrent) || (unitsCode != MicroAmpere));
 					// Microamperes to milliamperes, e.g. 4000 gives 4.0.
