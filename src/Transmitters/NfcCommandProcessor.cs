@@ -18,7 +18,7 @@ namespace MineTra.Transmitters
 		public const byte ManufactureIdCommand = 0xff;
 		public const byte LogCommand = 0x02;
 		public const byte DeviceStatusCommand = 0x01;
-		public const byte UnLockDeviceCommand = 0x08;
+		public const byte UnlockDeviceCommand = 0x08;
 		public const byte ChangePasswordCommand = 0x07;
 		public const byte SimulateCommand = 0x42;
 
@@ -289,7 +289,7 @@ namespace MineTra.Transmitters
 			}
 
 			var passBytes = BufferUtil.Pad(Encoding.ASCII.GetBytes(password), PasswordLength, 0);
-			await RunCommandAsync(device, UnLockDeviceCommand, passBytes);
+			await RunCommandAsync(device, UnlockDeviceCommand, passBytes);
 		}
 
 		public static async Task<NfcResponse> RunCommandAsync(NfcDeviceBase device, byte commandId, byte[] commandParameters = null, int millisecondDelay = 500)

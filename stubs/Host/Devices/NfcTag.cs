@@ -192,7 +192,7 @@ namespace MineTra.Host.Devices
                     State.ResetToDefaults();
                     Refresh();
                     return 0x00;
-                case NfcCommandProcessor.UnLockDeviceCommand:
+                case NfcCommandProcessor.UnlockDeviceCommand:
                     if (!IsPassword(PasswordAt(parameters, 0)))
                         return 0x0A;
                     State.Unlocked = true;
