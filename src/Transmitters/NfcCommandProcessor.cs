@@ -71,7 +71,7 @@ namespace MineTra.Transmitters
 					configuration.UpdateFromTransmitter(deviceConfiguration);
 					if (configuration.IsWriteDisabled)
 					{
-						throw new NfcException(new NfcResponse(ResponseCode.WriteProtected, CommandSectionSize, null));
+						throw new NfcException(new NfcResponse(ResponseCode.WriteProtected, WriteConfigurationCommand, null));
 					}
 					await WriteConfigurationOnlineAsync(device, configuration);
 				}
@@ -379,7 +379,7 @@ namespace MineTra.Transmitters
 
 			if (configuration.IsWriteDisabled)
 			{
-				throw new NfcException(new NfcResponse(ResponseCode.WriteProtected, CommandSectionSize, null));
+				throw new NfcException(new NfcResponse(ResponseCode.WriteProtected, WriteConfigurationCommand, null));
 			}
 
 			await device.SelectSectorAsync(1);
@@ -480,7 +480,7 @@ namespace MineTra.Transmitters
 				// can still verify the pending change.
 				if (GetActualPassword(password) != writeSectionConfig.Header.NewPassword)
 				{
-					throw new NfcException(new NfcResponse(ResponseCode.InvalidPassword, CommandSectionSize, null));
+					throw new NfcException(new NfcResponse(ResponseCode.InvalidPassword, WriteConfigurationCommand, null));
 				}
 				configuration.UpdateFromTransmitter(writeSectionConfig);
 				configuration.SetWriteCommand(writeSectionConfig.Header.OldPassword, writeSectionConfig.Header.NewPassword);
@@ -548,7 +548,7 @@ namespace MineTra.Transmitters
 		private static void ValidatePassword(NfcTransmitterConfiguration configuration, String password)
 		{
 			if (!IsValidPassword(configuration, password)) {
-				throw new NfcException(new NfcResponse(ResponseCode.InvalidPassword, CommandSectionSize, null));
+				throw new NfcException(new NfcResponse(ResponseCode.InvalidPassword, WriteConfigurationCommand, null));
 			}
 		}
 
@@ -651,10 +651,9 @@ namespace MineTra.Transmitters
 				try
 				{
 					var header = new NfcTransmitterConfiguration.ConfigurationHeader(reader);
-					// CommandSectionSize (64) equals WriteConfigurationCommand (0x40), so this
-					// accepts a header holding either a pending write or a pending reset; anything
-					// else means the write section holds no request.
-					return header.Command == CommandSectionSize || header.Command == ResetToDefaultCommand;
+					// This accepts a header holding either a pending write or a pending reset;
+					// anything else means the write section holds no request.
+					return header.Command == WriteConfigurationCommand || header.Command == ResetToDefaultCommand;
 				}
 				catch
 				{
