@@ -688,12 +688,12 @@ namespace MineTra.Transmitters
                 writer.WriteByte(OutputInverted);
 
                 // Anything that is not UpScale is written as 0x02.
-                var SensorShortCircuitType = SensorShortCircuit == ErrorIndication.UpScale ? (byte)0x01 : (byte)0x02;
-                writer.WriteByte(SensorShortCircuitType);
+                var sensorShortCircuitType = SensorShortCircuit == ErrorIndication.UpScale ? (byte)0x01 : (byte)0x02;
+                writer.WriteByte(sensorShortCircuitType);
                 writer.WriteUint16(m_SensorScValue);
 
-                var SensorBreakType = SensorBreak == ErrorIndication.UpScale ? (byte)0x01 : (byte)0x02;
-                writer.WriteByte(SensorBreakType);
+                var sensorBreakType = SensorBreak == ErrorIndication.UpScale ? (byte)0x01 : (byte)0x02;
+                writer.WriteByte(sensorBreakType);
                 writer.WriteUint16(m_SensorBreakValue);
 
                 writer.WriteByte(((byte)(IsTransmitterErrorEnabled ? 0x01 : 0x00)));
@@ -829,7 +829,7 @@ namespace MineTra.Transmitters
             {
                 reader.BeginCrcSection();
 
-                var ConfigCounter = reader.ReadUint32();
+                var configCounter = reader.ReadUint32();
                 var reserved0 = reader.ReadUint32();
                 // The size check runs after 8 bytes of counter and reserved data, which differs
                 // from the user block layout.
