@@ -169,7 +169,7 @@ namespace MineTra.Transmitters
 			var cvdB = HexConverter.ConvertSingle((float)CvdB);
 			var cvdC = HexConverter.ConvertSingle((float)CvdC);
 			var cvdR0 = HexConverter.ConvertSingle((float)CvdR0);
-			var hartFinalAssemblyNumber = HexConverter.Convert((double)HartFinalAssemblyNumber, "X8");
+			var hartFinalAssemblyNumber = HexConverter.Convert(HartFinalAssemblyNumber, "X8");
 			var hartLongTag = HartLongTag;
 
 			// The production date is sent as a fixed value. Factory data is not written from this
