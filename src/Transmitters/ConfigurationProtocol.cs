@@ -6,7 +6,7 @@ namespace MineTra.Transmitters
         {
             Key = key;
             // A null value becomes an empty string, so Value is never null.
-            Value = value ?? ""; ;
+            Value = value ?? "";
         }
 
         public string Key { get; }
