@@ -1,4 +1,4 @@
-// The app's composition (missing from the first commit): the parts of this assembly, PCLStorage's file system and
+// The app's composition: the parts of this assembly, PCLStorage's file system and
 // the navigation context. At start it loads the transmitter catalogue and then creates the export service once.
 using System.Composition.Hosting;
 using MineTra.Services;

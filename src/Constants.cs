@@ -1,4 +1,4 @@
-// App-wide constants (missing from the first commit): the extensions of the two files saved per project.
+// App-wide constants: the extensions of the two files saved per project.
 namespace MineTra
 {
     public static class Constants

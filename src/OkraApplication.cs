@@ -1,4 +1,4 @@
-// The app's Application base (missing from the first commit; App.xaml's root): composes the app through its
+// The app's Application base (App.xaml's root): composes the app through its
 // bootstrapper, shows "Home" at start and puts the settings menu on the pages.
 using MineTra.ViewModels;
 using Okra.MEF;

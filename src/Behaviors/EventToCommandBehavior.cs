@@ -1,4 +1,4 @@
-// Runs a command when an event of the view it is attached to fires (missing from the first commit); SelectSensorTypeView
+// Runs a command when an event of the view it is attached to fires; SelectSensorTypeView
 // uses it for the list's ItemSelected.
 using System;
 using System.Reflection;

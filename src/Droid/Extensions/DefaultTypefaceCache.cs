@@ -1,4 +1,4 @@
-// The typeface cache that TypefaceCache.SharedCache creates (missing from the first commit): typefaces by key in a
+// The typeface cache that TypefaceCache.SharedCache creates: typefaces by key in a
 // dictionary.
 using System.Collections.Generic;
 using Android.Graphics;

@@ -1,4 +1,4 @@
-// Loads a font from the app's assets for a TextView (missing from the first commit); IconLabelRenderer uses it for
+// Loads a font from the app's assets for a TextView; IconLabelRenderer uses it for
 // the icon font MineTra.ttf. Loaded fonts are kept in TypefaceCache.SharedCache.
 using System;
 using Android.Content;

@@ -1,4 +1,4 @@
-// The Resource class that Xamarin.Android generates from Resources/ (missing from the first commit), with the ids of
+// The Resource class that Xamarin.Android generates from Resources/, with the ids of
 // the resources that the app has: the toolbar layout and the two styles.
 namespace MineTra.Droid
 {
