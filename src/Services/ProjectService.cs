@@ -141,12 +141,12 @@ namespace MineTra.Services
         /// <summary>
         /// Gets the name of the new project (confirming the project name is unique).
         /// </summary>
-        /// <param name="orginalProjectName">Name of the original project.</param>
-        private async Task<string> GetNewProjectNameAsync(string orginalProjectName)
+        /// <param name="originalProjectName">Name of the original project.</param>
+        private async Task<string> GetNewProjectNameAsync(string originalProjectName)
         {
             // Tries the plain name first, then appends an index, e.g. "Pump" becomes "Pump(1)",
             // then "Pump(2)", until no project file with that name exists.
-            var newProjectName = orginalProjectName;
+            var newProjectName = originalProjectName;
 
             var index = 1;
             while (true)
@@ -160,7 +160,7 @@ namespace MineTra.Services
                 }
 
                 //Name already exists - update and check again
-                newProjectName = $"{orginalProjectName}({index})";
+                newProjectName = $"{originalProjectName}({index})";
                 ++index;
             }
 
@@ -379,7 +379,7 @@ namespace MineTra.Services
                 var storageFolder = this.StorageLocation;
                 var fileName = string.Empty;
 
-                //Get new project name if noy provided
+                //Get new project name if not provided
                 if (string.IsNullOrEmpty(project.Name))
                 {
                     var result = await m_DialogService.PromptAsync("Enter configuration name", "Save configuration");
