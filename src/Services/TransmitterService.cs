@@ -56,8 +56,7 @@ namespace MineTra.Services
         /// <param name="id">The identifier.</param>
         protected virtual TransmitterMetadata GetTransmitterById(string id)
         {
-            var result = this.Transmitters.FirstOrDefault(currentTransmitter => currentTransmitter.Id == id);
-            return result;
+            return this.Transmitters.FirstOrDefault(currentTransmitter => currentTransmitter.Id == id);
         }
 
         /// <summary>
@@ -66,8 +65,7 @@ namespace MineTra.Services
         /// <param name="name">The name.</param>
         protected virtual TransmitterMetadata GetTransmitterByName(string name)
         {
-            var result = this.Transmitters.FirstOrDefault(currentTransmitter => currentTransmitter.Name == name);
-            return result;
+            return this.Transmitters.FirstOrDefault(currentTransmitter => currentTransmitter.Name == name);
         }
 
         /// <summary>
@@ -78,8 +76,7 @@ namespace MineTra.Services
         {
             // Returns the first compatible entry, so file order decides which one matches when
             // several are compatible.
-            var result = this.Transmitters.FirstOrDefault(currentTransmitter => currentTransmitter.IsCompatibleProductId(id));
-            return result;
+            return this.Transmitters.FirstOrDefault(currentTransmitter => currentTransmitter.IsCompatibleProductId(id));
         }
 
         /// <summary>
@@ -88,8 +85,7 @@ namespace MineTra.Services
         /// <param name="id">The identifier.</param>
         protected virtual IEnumerable<TransmitterMetadata> GetTransmittersByManufactureId(string id)
         {
-            var results = this.Transmitters.Where(currentTransmitter => currentTransmitter.IsCompatibleManufactureId(id));
-            return results;
+            return this.Transmitters.Where(currentTransmitter => currentTransmitter.IsCompatibleManufactureId(id));
         }
 
         /// <summary>
@@ -98,7 +94,7 @@ namespace MineTra.Services
         protected virtual Task<bool> LoadAsync()
         {
             // Reading the bundled assets and parsing JSON run on a worker thread.
-            var task = Task.Run(() =>
+            return Task.Run(() =>
             {
                 var transmitterMetadataFiles = new string[]
                 {
@@ -141,8 +137,6 @@ namespace MineTra.Services
                 m_Transmitters = transmitters;
                 return true;
             });
-
-            return task;
         }
         #endregion
 
