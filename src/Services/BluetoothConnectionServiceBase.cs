@@ -226,8 +226,7 @@ namespace MineTra.Services
                 return null;
 
             monitoringData.Status = logResponse.DeviceStatus;
-            var logData = logResponse.Data;
-            ConnectedDevice.CommandInterface.GetMonitoringDataFromLog(monitoringData, apiVersion, logData);
+            ConnectedDevice.CommandInterface.GetMonitoringDataFromLog(monitoringData, apiVersion, logResponse.Data);
 
             return monitoringData;
         }
