@@ -47,7 +47,7 @@ namespace MineTra.Services
         /// </summary>
         public async Task<bool> EnsureBlePermissionsAsync()
         {
-            if ((int)Build.VERSION.SdkInt < 23)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M)
                 return true;
 
             if (ContextCompat.CheckSelfPermission(Android.App.Application.Context, Manifest.Permission.AccessFineLocation) == Permission.Granted)
