@@ -77,8 +77,7 @@ namespace MineTra.Droid.Nfc
 
       try
       {
-        NfcDeviceBase nativeDevice = await ConnectAsync(cancellationToken);
-        device = nativeDevice as NfcDevice;
+        device = await ConnectAsync(cancellationToken) as NfcDevice;
         
         var commandProcessor = await NfcCommandProcessorFactory.CreateAsync(device);
         return await commandProcessor.GetMonitoringDataAsync(device, password);
@@ -96,15 +95,14 @@ namespace MineTra.Droid.Nfc
 
       try
       {
-        NfcDeviceBase nativeDevice = await ConnectAsync(cancellationToken);
-        device = nativeDevice as NfcDevice;
+        device = await ConnectAsync(cancellationToken) as NfcDevice;
 
         var commandProcessor = await NfcCommandProcessorFactory.CreateAsync(device);
         return await commandProcessor.GetDeviceStatusAsync(device, password);
       }
       finally
       {
-        if ((device?.IsConnected ?? false))
+        if (device?.IsConnected ?? false)
           device.Close();
       }
     }
