@@ -23,20 +23,20 @@ namespace MineTra.Droid.Controls
 
       if (e.NewElement != null && Control != null)
       {
-        var entryRenderer = Control;
+        var editText = Control;
 
         // What colour do you want the underline to be?
-        entryRenderer.Background.SetColorFilter(Android.Graphics.Color.White, PorterDuff.Mode.SrcAtop);
-        entryRenderer.SetBackgroundColor(Android.Graphics.Color.Transparent);
+        editText.Background.SetColorFilter(Android.Graphics.Color.White, PorterDuff.Mode.SrcAtop);
+        editText.SetBackgroundColor(Android.Graphics.Color.Transparent);
 
         // Numeric entries accept a decimal point and a minus sign.
         if (e.NewElement.Keyboard == Keyboard.Numeric)
         {
-          entryRenderer.InputType = InputTypes.ClassNumber | InputTypes.NumberFlagDecimal | InputTypes.NumberFlagSigned;
+          editText.InputType = InputTypes.ClassNumber | InputTypes.NumberFlagDecimal | InputTypes.NumberFlagSigned;
         }
 
         // Focusing selects the whole text, so typing replaces the value.
-        entryRenderer.SetSelectAllOnFocus(true);
+        editText.SetSelectAllOnFocus(true);
       }
 
     }
