@@ -180,7 +180,7 @@ namespace MineTra.Droid
     // 1.3, ScaledDensity becomes 2.0 rather than 2.6.
     private void InitFontScale()
     {
-      // Disable scalin based on smaller text.
+      // Disable scaling based on smaller text.
       var configuration = this.Resources.Configuration;
       configuration.FontScale = 1.0f;
 

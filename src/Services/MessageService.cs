@@ -15,10 +15,10 @@ namespace MineTra.Services
     public class MessageService : IMessageService
     {
         /// <summary>
-        /// Gets a value indicating whether this instance can sendemail.
+        /// Gets a value indicating whether this instance can send email.
         /// </summary>
         /// <value>
-        ///   <c>true</c> if this instance can sendemail; otherwise, <c>false</c>.
+        ///   <c>true</c> if this instance can send email; otherwise, <c>false</c>.
         /// </value>
         public bool CanSendEmail => CrossMessaging.Current?.EmailMessenger?.CanSendEmail ?? false;
 
