@@ -23,7 +23,7 @@ namespace MineTra
             // instance leaves everything open.
             if (BluetoothConnectionServiceBase.Instance?.ShouldDisconnectOnSleep ?? false)
             {
-                ((IConnectionService)BluetoothConnectionServiceBase.Instance).CloseAll();
+                BluetoothConnectionServiceBase.Instance.CloseAll();
             }
 
             base.OnSleep();
