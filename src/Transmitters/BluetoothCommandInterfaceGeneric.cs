@@ -1,5 +1,4 @@
 using MineTra.Data;
-using MineTra.Resources;
 using MineTra.Services;
 using MineTra.Utilities;
 using System;

@@ -1,5 +1,4 @@
 using MineTra.Fonts;
-using MineTra.Resources.Strings;
 using MineTra.Services;
 using MineTra.Utilities;
 using OxyPlot;

@@ -3,8 +3,6 @@ using Xamarin.Forms.Xaml;
 
 using Okra.Navigation;
 
-using MineTra.Common.Views;
-using MineTra.Globalization;
 using MineTra.ViewModels;
 
 namespace MineTra.Views
